@@ -1,0 +1,26 @@
+using UnityEngine;
+
+class Cubic : Ease {
+
+    public static double EaseIn(double t, double b, double c, double d) {
+        return c * (t /= d) * t * t + b;
+    }
+
+    public static double EaseOut(double t, double b, double c, double d) {
+        return c * ((t = t / d - 1) * t * t + 1) + b;
+    }
+
+    /// <summary>
+    /// Time is measured in half durations, so t below 1 is the first half.
+    /// </summary>
+    public static double EaseInOut(double t, double b, double c, double d) {
+		if ((t = t / (d / 2)) < 1)
+		{
+			return c / 2 * t * t * t + b;
+		}
+		else
+		{
+			return c / 2 * ((t -= 2) * t * t + 2) + b;
+		}
+    }
+}
