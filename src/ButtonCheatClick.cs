@@ -1,12 +1,11 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-/// <summary>
-/// Click handler with an empty body; clicks on it have no effect.
-/// </summary>
 public class ButtonCheatClick : MonoBehaviour, IPointerClickHandler
 {
 	public void OnPointerClick(PointerEventData eventData)
 	{
+		// Forwards the click to EX_Function, which toggles the cheat panel.
+		EX_Function.instance.EnableCheat();
 	}
 }

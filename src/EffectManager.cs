@@ -255,7 +255,7 @@ public class EffectManager : MonoBehaviour
             Vector3 posDetroy = transform.position;
             // The hurt state is skipped when the character is in state 2.
             if (PlayerController.player.GetcharState() != 2)
-                PlayerController.player.SetState((int)PlayerController.flyStateEnum.TYPE_STATE_HURT);
+                PlayerController.player.SetState((int)PlayerController.enumCharState.CHARACTER_STATE_STUN);
             StartCoroutine(EffectRemoveLive(livesCur[numLiveCurrent]));
 
             return true;
@@ -1002,15 +1002,15 @@ public class EffectManager : MonoBehaviour
                 cvg.GetComponent<RectTransform>().localPosition = new Vector3(0, -10000f, 0);
                 if (type == (int)enumEffectType.EFFECT_TYPE_YOU_LOSE)
                 {
-                    PlayerController.player.SetGameState((int)PlayerController.gameStateEnum.TYPE_GAME_STATE_PLAYING);  
+                    PlayerController.player.SetGameState((int)PlayerController.enumgameState.GAME_STATE_NORMAL);  
                 }
                 if (type == (int)enumEffectType.EFFECT_TYPE_YOU_WIN)
                 {
-                    PlayerController.player.SetGameState((int)PlayerController.gameStateEnum.TYPE_GAME_STATE_WIN);    
+                    PlayerController.player.SetGameState((int)PlayerController.enumgameState.GAME_STATE_COMPLETED);    
                 }
                 if (type == (int)enumEffectType.EFFECT_TYPE_START)
                 {
-                    PlayerController.player.SetGameState((int)PlayerController.gameStateEnum.TYPE_GAME_STATE_INTRO);
+                    PlayerController.player.SetGameState((int)PlayerController.enumgameState.GAME_STATE_NORMAL);
 
                     StartCoroutine(GeneratorBG.bgGenerate.StartEffectSun());
                 }

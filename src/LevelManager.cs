@@ -233,8 +233,8 @@ public class LevelManager : MonoBehaviour {
 							currentRecycle.Add (recyleScript [i].gameObject);
 							Spine.Unity.SkeletonAnimation anim = recyleScript [i].gameObject.GetComponentInChildren<Spine.Unity.SkeletonAnimation> ();
 							Spine.TrackEntry entry = anim.state.SetAnimation (0, GameDefineConst.RECYCLE_BIN_ANIM_IDLE, true);
-							// A handler is added for each bin, but OnCompleted always acts on the
-							// bin that was collected last, not the one sending the event.
+							// A handler is added for each bin; OnCompleted finds the bin by the
+							// entry that completed.
 							anim.state.Complete += OnCompleted;
 							anim.timeScale = 1.5f;
 							recycleAnim.Add (anim);
@@ -253,12 +253,13 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// When the jump animation of the targeted bin ends, that bin returns to looping idle.
+	/// When a bin's jump animation ends, that bin returns to looping idle.
 	/// </summary>
 	void OnCompleted(Spine.TrackEntry trackEntry)
 	{
 		if (trackEntry.animation.Name.Equals (GameDefineConst.RECYCLE_BIN_ANIM_JUMP)) {
-			currentAnimEntry [recycleIndexTarget] = recycleAnim [recycleIndexTarget].state.SetAnimation (
+			int index = currentAnimEntry.IndexOf (trackEntry);
+			currentAnimEntry [index] = recycleAnim [index].state.SetAnimation (
 				0, GameDefineConst.RECYCLE_BIN_ANIM_IDLE, true);
 		}
 	}

@@ -237,7 +237,7 @@ public class PlayerController : MonoBehaviour
             if (transform.position.x >= HomePosX)
             {
                 SetGameState((int)enumgameState.GAME_STATE_PAUSE);
-                EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFF_RUNING);
+                EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_WIN);
             }
 
             // Five side rays at heights 0.1 to 0.9 catch walls of any height in front; any hit
@@ -447,7 +447,7 @@ public class PlayerController : MonoBehaviour
             if (Character.position.y <= -4)
             {
                 SetGameState((int)enumgameState.GAME_STATE_PAUSE);
-                EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFF_DATHFALL);
+                EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_LOSE);
 
             }
             if (Input.GetMouseButtonDown(0))
@@ -510,7 +510,7 @@ public class PlayerController : MonoBehaviour
                 else
                 {
                     SetGameState((int)enumgameState.GAME_STATE_PAUSE);
-                    EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFF_DATHFALL);
+                    EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_LOSE);
                 }
             }
             else if (collision.collider.tag.Equals("Enemy"))
@@ -547,7 +547,7 @@ public class PlayerController : MonoBehaviour
                                 Vector3 posSpawnScore = new Vector3(collision.collider.transform.position.x, contactpoints.point.y - 0.5f, -1);
                                 EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_MONSTER, 2, posSpawnScore, 2);
                             }
-                            enemy.SetState((int)EnemyController.enumState.ENEMY_STATE_DIE);
+                            enemy.SetState((int)EnemyController.EnemyState.ENEMY_STATE_DIE);
 
 
                             foreach (ParticleSystem eff in fireSmokeCurrent)
@@ -594,7 +594,7 @@ public class PlayerController : MonoBehaviour
                     {
                         SoundManager.soundManager.PlaySound(GameDefineConst.SFX_HIT_MONSTER, 0.7f);
                         SetGameState((int)enumgameState.GAME_STATE_PAUSE);
-                        EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFF_DATHFALL);
+                        EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_LOSE);
                         charShadow.transform.localScale = Vector3.zero;
                         Character.gameObject.GetComponent<CapsuleCollider2D>().enabled = false;
                     }

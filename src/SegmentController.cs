@@ -8,7 +8,7 @@ public class SegmentController : MonoBehaviour
     public EnemyManager[] enemyManager;
     void Awake()
     {
-
+        SegmentControllerInit();
     }
 
     /// <summary>

@@ -140,7 +140,7 @@ public class SettingController : MonoBehaviour
 
 	public void TWUpdateTouch () {
         SoundManager.soundManager.PlaySound(GameDefineConst.SFX_BUTTON, 0.7f);
-		Application.OpenURL (GameDefineConst.FACEBOOK_VNSVX_URL);
+		Application.OpenURL (GameDefineConst.FACEBOOK_ZENSAFEN_URL);
 		Pine.Unity.FirebaseManager._this.LogEvent ("Link_clicked", "CALVIRIO_FBVNSVX_URL", string.Empty);
 	}
 

@@ -18,7 +18,7 @@ public class SoundManager : PineGameObject
         this.CreateSingleton(ref soundManager, true, true);
     }
 
-    public void MusicPlay(int musicID, float vol, bool isloop, float volTimeEff)
+    public void MusicPlay(int musicID, float vol, bool isloop, float volTimeEff = 2.5f)
 	{
 
 		// With music off the call returns and the clip does not change.

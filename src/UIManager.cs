@@ -21,6 +21,7 @@ public class UIManager : MonoBehaviour
     private void Awake()
     {
         uiManager = this;
+        loadingAnim = LoadingScence.GetComponentInChildren<SkeletonGraphic>();
     }
 
     private void Update()
@@ -59,8 +60,7 @@ public class UIManager : MonoBehaviour
         else
         {
             cvgroup.alpha = 1;
-            // Sets the loading animation fully opaque. The field is never assigned in the code
-            // shown, so it must be set before this branch runs.
+            // Sets the loading animation fully opaque; Awake takes it from the loading overlay.
             Color loadcolor = loadingAnim.color;
             loadcolor.a = 1;
             loadingAnim.color = loadcolor;
