@@ -42,6 +42,14 @@ public static class Build
         return b;
     }
 
+    /// <summary>
+    /// Sets a private [SerializeField] field, as the scene file's inspector values do.
+    /// </summary>
+    public static void Serialized(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
     public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 
     public static Sprite Sprite(string name)

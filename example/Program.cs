@@ -97,8 +97,11 @@ public static class Program
             if (c is CanvasGroup cg) line.AppendFormat(" alpha={0:F2}", cg.alpha);
             else if (c is Text text) line.AppendFormat(" text=\"{0}\" text.a={1:F2}", text.text, text.color.a);
             else if (c is Graphic gr) line.AppendFormat(" {0}.a={1:F2}", c.GetType().Name, gr.color.a);
+            if (c is Spine.Unity.SkeletonGraphic sg && sg.enabled && sg.AnimationState.GetCurrent(0) != null) line.AppendFormat(" anim={0}", sg.AnimationState.GetCurrent(0).Animation.Name);
             else if (c is Button b && !b.interactable) line.Append(" not-interactable");
             else if (c is Scrollbar bar) line.AppendFormat(" value={0:F3}", bar.value);
+            else if (c is Rigidbody2D rb) line.AppendFormat(" velocity={0}", rb.velocity);
+            else if (c is Spine.Unity.SkeletonAnimation sa && sa.state.GetCurrent(0) != null) line.AppendFormat(" anim={0}", sa.state.GetCurrent(0).Animation.Name);
             else if (c is AudioSource a) line.AppendFormat(" clip={0} playing={1} volume={2:F2}", a.clip == null ? "none" : a.clip.name, a.isPlaying, a.volume);
         }
         if (line.Length > 0 || indent.Length == 0) s.Append("\n" + indent + "- " + g.name + line);

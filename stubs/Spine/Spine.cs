@@ -10,7 +10,7 @@ namespace Spine
 {
     public class Animation
     {
-        public const float PlaceholderLength = 1f;
+        public const float PlaceholderLength = 1.5f;
         public Animation(string name) { this.name = name; }
         public string name { get; }
         public string Name => name;

@@ -176,8 +176,17 @@ namespace UnityEngine
                 if (!a.Overlaps(b, -Skin)) continue;
                 bool fromAbove = rb.velocity.y < 0 || (rb.velocity.y == 0 && a.minY > b.minY);
                 MoveBy(rb, 0, fromAbove ? b.maxY - a.minY : b.minY - a.maxY);
-                rb.velocity = new Vector2(rb.velocity.x, 0);
+                rb.velocity = new Vector2(fromAbove ? Friction(rb, dt) : rb.velocity.x, 0);
             }
+        }
+
+        /// <summary>
+        /// A body resting on a solid loses speed along it as with Unity's default friction (0.4).
+        /// </summary>
+        static float Friction(Rigidbody2D rb, float dt)
+        {
+            float loss = 0.4f * Math.Abs(gravity.y * rb.gravityScale) * dt;
+            return Math.Abs(rb.velocity.x) <= loss ? 0 : rb.velocity.x - Math.Sign(rb.velocity.x) * loss;
         }
 
         static void MoveBy(Rigidbody2D rb, float dx, float dy)
