@@ -100,6 +100,7 @@ public static class Program
             if (c is Spine.Unity.SkeletonGraphic sg && sg.enabled && sg.AnimationState.GetCurrent(0) != null) line.AppendFormat(" anim={0}", sg.AnimationState.GetCurrent(0).Animation.Name);
             else if (c is Button b && !b.interactable) line.Append(" not-interactable");
             else if (c is Scrollbar bar) line.AppendFormat(" value={0:F3}", bar.value);
+            else if (c is ParticleSystem ps) line.AppendFormat(" particles={0}", ps.isPlaying ? "playing" : "stopped");
             else if (c is Rigidbody2D rb) line.AppendFormat(" velocity={0}", rb.velocity);
             else if (c is Spine.Unity.SkeletonAnimation sa && sa.state.GetCurrent(0) != null) line.AppendFormat(" anim={0}", sa.state.GetCurrent(0).Animation.Name);
             else if (c is AudioSource a) line.AppendFormat(" clip={0} playing={1} volume={2:F2}", a.clip == null ? "none" : a.clip.name, a.isPlaying, a.volume);

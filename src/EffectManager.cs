@@ -710,7 +710,7 @@ public class EffectManager : MonoBehaviour
             totalScoreCount += scorespeed;
             if (score >= scoreTar)
             {
-                totalScoreCount += (score - scoreTar);
+                totalScoreCount -= (score - scoreTar);
                 score = scoreTar;
             }
             totalScoreDisplay.text = totalScoreCount.ToString();
@@ -764,7 +764,7 @@ public class EffectManager : MonoBehaviour
             totalScoreCount += scorespeed;
             if (score >= scoreTar)
             {
-                totalScoreCount += (score - scoreTar);
+                totalScoreCount -= (score - scoreTar);
                 score = scoreTar;
             }
             totalScoreDisplay.text = totalScoreCount.ToString();
@@ -820,7 +820,7 @@ public class EffectManager : MonoBehaviour
             totalScoreCount += scorespeed;
             if (score >= scoreTar)
             {
-                totalScoreCount += (score - scoreTar);
+                totalScoreCount -= (score - scoreTar);
                 score = scoreTar;
             }
             totalScoreDisplay.text = totalScoreCount.ToString();
@@ -874,7 +874,7 @@ public class EffectManager : MonoBehaviour
             totalScoreCount += scorespeed;
             if (score >= scoreTar)
             {
-                totalScoreCount += (score - scoreTar);
+                totalScoreCount -= (score - scoreTar);
                 score = scoreTar;
             }
             totalScoreDisplay.text = totalScoreCount.ToString();

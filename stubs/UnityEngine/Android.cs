@@ -18,8 +18,7 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args)
         {
-            this.className = className;
-            if (args.Length > 0) calls.Add("new(" + string.Join(", ", args) + ")");
+            this.className = args.Length > 0 ? className + "(" + string.Join(", ", args) + ")" : className;
         }
 
         public T GetStatic<T>(string fieldName)
@@ -45,13 +44,13 @@ namespace UnityEngine
             StringBuilder line = new StringBuilder("[android] " + className + "." + methodName);
             foreach (object a in args)
             {
-                line.Append(" " + a);
-                if (a is AndroidJavaObject o) foreach (string call in o.calls) line.Append("\n[android]   " + call);
+                line.Append(" " + (a is AndroidJavaObject o ? o.className : a));
+                if (a is AndroidJavaObject intent) foreach (string call in intent.calls) line.Append("\n[android]   " + call);
             }
             StandIn.Host.Print(line.ToString());
         }
 
-        public override string ToString() => className + (calls.Count > 0 ? " " + string.Join(" ", calls) : "");
+        public override string ToString() => className;
     }
 
     public class AndroidJavaClass : AndroidJavaObject
