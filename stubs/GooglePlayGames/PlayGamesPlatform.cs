@@ -202,7 +202,7 @@ namespace GooglePlayGames
 		}
 
 		/// <summary>The board ranked (1 = best; equal scores ordered by name), at most rowCount
-		/// from the top, and the signed-in player's own entry.</summary>
+		/// from the top, and the signed-in player's own entry, half a second later.</summary>
 		public void LoadScores(string leaderboardId, LeaderboardStart start, int rowCount,
 			LeaderboardCollection collection, LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
 		{
@@ -213,7 +213,8 @@ namespace GooglePlayGames
 			data.Scores = top;
 			data.PlayerScore = mine;
 			LogDebug("Play Games: LoadScores " + leaderboardId + ", " + top.Length + " rows, own rank " + mine.rank);
-			if (callback != null) callback(data);
+			// The scores come back a moment later, as over the network.
+			if (callback != null) UnityEngine.Engine.Later(0.5f, () => callback(data));
 		}
 
 		public ILeaderboard CreateLeaderboard()
