@@ -102,10 +102,22 @@ namespace UnityEngine
         const float Skin = 0.001f;
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
-        internal static void Reset() => touching = new HashSet<(Collider2D, Collider2D)>();
+        internal static void Reset()
+        {
+            touching = new HashSet<(Collider2D, Collider2D)>();
+            cacheKey = (-1, -1);
+        }
 
+        static List<Collider2D> cache = new List<Collider2D>();
+        static (int, int) cacheKey;
+
+        /// <summary>
+        /// The enabled colliders on active objects, gathered once a frame (and again when objects
+        /// were added).
+        /// </summary>
         static List<Collider2D> Colliders()
         {
+            if (cacheKey == (Time.frameCount, Engine.objects.Count)) return cache.FindAll(c => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy);
             List<Collider2D> all = new List<Collider2D>();
             foreach (GameObject g in Engine.objects)
             {
@@ -115,7 +127,9 @@ namespace UnityEngine
                     if (c is Collider2D col && col.enabled && !col.destroyed) all.Add(col);
                 }
             }
-            return all;
+            cache = all;
+            cacheKey = (Time.frameCount, Engine.objects.Count);
+            return new List<Collider2D>(all);
         }
 
         /// <summary>
