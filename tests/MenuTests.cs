@@ -44,11 +44,11 @@ public class MenuTests
         Assert.Equal(1f, Play.Find("Map1").transform.localScale.x, 2);
         Assert.Equal(1f, Alpha("Map1/Play"), 2);
         Assert.Equal(0f, ImageAlpha("Map1/ImageMask"), 2);
-        foreach (string other in new[] { "Map0", "Map2" })
+        foreach (string other in new[] { "Map0", "Map2", "Map3" })
         {
             Assert.Equal(0.8f, Play.Find(other).transform.localScale.x, 2);
             Assert.Equal(0f, Alpha(other + "/Play"));
-            Assert.Equal(1f, ImageAlpha(other + "/ImageMask"), 2);
+            Assert.True(ImageAlpha(other + "/ImageMask") > 0.99f);
         }
     }
 

@@ -33,7 +33,8 @@ namespace StandIn
 
         /// <summary>
         /// Destroys every object, forgets scenes and assets, resets time, input and random numbers,
-        /// the signed-in player, tweens, and the static references scripts keep to their objects.
+        /// the signed-in player, tweens, and the static references the game keeps to its objects
+        /// and singletons, so that the next start is like a fresh launch of the app.
         /// </summary>
         public static void Reset()
         {
@@ -53,10 +54,11 @@ namespace StandIn
                 if (a == typeof(Host).Assembly || a.IsDynamic || a.FullName.StartsWith("System") || a.FullName.StartsWith("Microsoft") || a.FullName.StartsWith("xunit")) continue;
                 foreach (Type t in SafeTypes(a))
                 {
-                    if (!typeof(Component).IsAssignableFrom(t)) continue;
+                    if (t.ContainsGenericParameters) continue;
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!f.IsInitOnly && !f.IsLiteral && typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+                        bool singleton = f.FieldType == t || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType);
+                        if (!f.IsInitOnly && !f.IsLiteral && singleton) f.SetValue(null, null);
                     }
                 }
             }
