@@ -18,13 +18,7 @@ public class MenuTests
     [Fact]
     public void FirstLaunchShowsSloganOverlayCreatesSaveSignsInPlaysMusicThenFades()
     {
-        // As Play.Start, but looking at frame 0 before the frames run.
-        Play.SaveDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Play.SaveDir);
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Play.SaveDir);
-        Environment.SetEnvironmentVariable("PLAY_GAMES_PLAYER", "Tester");
-        Host.Echo = false;
-        Scenes.Start();
+        Play.Start(frames: 0);
         Assert.Equal(1f, Alpha("LoadingScence"));
         Assert.Contains(Play.Get<Text>("LoadingScence/Slogan").text, GameDefineConst.slowgans);
 

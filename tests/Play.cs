@@ -15,9 +15,9 @@ public static class Play
 
     /// <summary>
     /// Starts the game as a new player (or, with keepSave, on the save folder of the run before)
-    /// and runs it until the loading overlay has faded.
+    /// and runs it until the loading overlay has faded (or the given frames).
     /// </summary>
-    public static void Start(bool keepSave = false, string player = "Tester")
+    public static void Start(bool keepSave = false, string player = "Tester", int frames = 320)
     {
         if (!keepSave || SaveDir == null)
         {
@@ -28,7 +28,7 @@ public static class Play
         Environment.SetEnvironmentVariable("PLAY_GAMES_PLAYER", player);
         Host.Echo = false;
         Scenes.Start();
-        Host.Frames(320);
+        Host.Frames(frames);
     }
 
     public static void Do(params string[] commands)
