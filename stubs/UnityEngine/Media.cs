@@ -83,7 +83,6 @@ namespace UnityEngine
         [NonSerialized] bool played;
         [NonSerialized] bool stopped;
         [NonSerialized] float playedAt;
-        [NonSerialized] float stoppedAt;
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
@@ -93,8 +92,6 @@ namespace UnityEngine
         public bool isEmitting => played && !stopped && emissionEnabled && (looping || Age < duration);
 
         public bool isPlaying => played && !stopped && (looping || Age < duration + startLifetime);
-
-        public bool IsAlive() => isPlaying || (played && stopped && Time.time - stoppedAt < startLifetime);
 
         public void Play() => Play(true);
 
@@ -111,7 +108,6 @@ namespace UnityEngine
 
         public void Stop(bool withChildren)
         {
-            if (isPlaying) stoppedAt = Time.time;
             stopped = true;
             if (withChildren) foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>()) if (child != this) child.Stop(false);
         }

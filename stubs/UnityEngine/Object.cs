@@ -56,8 +56,6 @@ namespace UnityEngine
         [NonSerialized] string tagField = "Untagged";
         [NonSerialized] Transform transformField;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, new Type[0]) { }
 
         public GameObject(string name, params Type[] components)
@@ -93,8 +91,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        public GameObject gameObject => this;
 
         public void SetActive(bool value)
         {
@@ -178,7 +174,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public bool CompareTag(string t) => go.tag == t;
     }
 
     public class Behaviour : Component
@@ -192,11 +187,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
     }
 
     public class Transform : Component
@@ -218,19 +208,11 @@ namespace UnityEngine
             set => localPosition = parentField == null ? value : value - parentField.position;
         }
 
-        public Quaternion rotation
-        {
-            get => parentField == null ? localRotation : parentField.rotation * localRotation;
-            set => localRotation = value;
-        }
-
         public Vector3 localEulerAngles
         {
             get => localRotation.eulerAngles;
             set => localRotation = Quaternion.Euler(value);
         }
-
-        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Transform parent
         {
@@ -257,17 +239,6 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform c in children)
-            {
-                if (c.name == childName) return c;
-            }
-            return null;
-        }
     }
 
     public sealed class RectTransform : Transform

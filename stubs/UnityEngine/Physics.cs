@@ -260,8 +260,6 @@ namespace UnityEngine
             return best;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, ~0);
-
         static float Intersect(Vector2 o, Vector2 d, Box b)
         {
             if (o.x >= b.minX - Skin && o.x <= b.maxX + Skin && o.y >= b.minY - Skin && o.y <= b.maxY + Skin) return 0;

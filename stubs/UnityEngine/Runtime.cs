@@ -15,10 +15,8 @@ namespace UnityEngine
         public const float FrameStep = 1f / 60f;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float fixedDeltaTime => deltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()
@@ -75,8 +73,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => StandIn.Host.Print("[log] " + message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarning(object message) => Log(message);
-        public static void LogError(object message) => Log(message);
     }
 
     public static class Application
@@ -109,7 +105,6 @@ namespace UnityEngine
     public sealed class TextAsset : Object
     {
         public byte[] bytes { get; internal set; }
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
     }
 
     public sealed class Sprite : Object
