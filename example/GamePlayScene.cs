@@ -159,6 +159,7 @@ public static class GamePlayScene
         Effects(ui);
         UIManager manager = Make<UIManager>("UIManager", ui);
         manager.LoadingScence = Make("GameLoading", ui, typeof(Image), typeof(CanvasGroup));
+        manager.LoadingScence.GetComponent<CanvasGroup>().alpha = 0; // the scene holds its own overlay hidden
         Make<SkeletonGraphic>("GameLoadingAnim", manager.LoadingScence.transform);
         manager.btStart = Button("StartButton", ui, manager.StartGame);
         Make("PauseButton", ui, typeof(Image), typeof(PauseButtonControl));
