@@ -140,7 +140,7 @@ public class GamePlayTests
         Play.Do("click Exit", "wait 160");
         Assert.Null(Host.Find("Tutorial"));
         Assert.True(X("Hero") > 0.3f, "hero at " + X("Hero"));
-        Assert.Equal(0f, Play.Get<CanvasGroup>("GameLoading").alpha); // the scene's own overlay leaves the run visible
+        Assert.Equal(0f, Play.Alpha("GameLoading")); // the scene's own overlay leaves the run visible
 
         Play.Do("click PauseButton", "wait 70", "click PauseButtons/Replay", "wait 400");
         Assert.Equal(2, Play.Count("[scene] GamePlay loaded"));
@@ -165,7 +165,7 @@ public class GamePlayTests
         Assert.Null(Host.Find("boat2(Clone)"));
 
         Play.Do("wait 100");
-        Assert.Equal(0f, Play.Get<CanvasGroup>("EffectUI").alpha);
+        Assert.Equal(0f, Play.Alpha("EffectUI"));
         Assert.True(sun.isPlaying);
         float hero = X("Hero"), cam = X("Main Camera");
         int score = Score;

@@ -34,8 +34,6 @@ public class LeaderboardTests
             JsonSerializer.Serialize(new { Players = players, Leaderboards = boards }));
     }
 
-    static float Alpha(string path) => Play.Get<CanvasGroup>(path).alpha;
-
     static Transform Content => Play.Find("LbScroll/Content").transform;
 
     static string[] RowNames => Enumerable.Range(0, Content.childCount).Select(i => Content.GetChild(i).name).ToArray();
@@ -55,7 +53,7 @@ public class LeaderboardTests
         Best[1] = 50;
 
         Play.Do("click Map0/Rank", "wait 5");
-        Assert.True(Alpha("Waiting") > 0);
+        Assert.True(Play.Alpha("Waiting") > 0);
         Assert.Equal(0, Content.childCount);
         Play.Do("wait 40");
         Assert.Equal(new[] { "user_1", "user_2", "user_3", "user_4" }, RowNames);
@@ -63,8 +61,8 @@ public class LeaderboardTests
         Assert.Equal("2 Tester 400", Row("Content/user_2"));
         Assert.Equal("4 Carol 100", Row("Content/user_4"));
         Assert.Equal("2 Tester 400", Row("MyRow/myInfo"));
-        Assert.Equal(0f, Alpha("Waiting"));
-        Assert.Equal(1f, Alpha("Leaderboard"));
+        Assert.Equal(0f, Play.Alpha("Waiting"));
+        Assert.Equal(1f, Play.Alpha("Leaderboard"));
         Assert.True(Play.Printed("[analytics] show_leaderboard Sapa_easy"));
 
         Play.Do("click LeaderboardPanel/HardNoneActive", "wait 45");
@@ -74,7 +72,7 @@ public class LeaderboardTests
         Assert.True(Play.Printed("[analytics] show_leaderboard Sapa_normal"));
 
         Play.Do("click LbClose", "wait 25");
-        Assert.Equal(0f, Alpha("Leaderboard"));
+        Assert.Equal(0f, Play.Alpha("Leaderboard"));
         Assert.False(Play.Get<CanvasGroup>("Leaderboard").blocksRaycasts);
     }
 
@@ -122,7 +120,7 @@ public class LeaderboardTests
         Play.Do("click Map0/Rank", "wait 45");
         Assert.Equal(0, Content.childCount);
         Assert.Null(Host.Find("myInfo"));
-        Assert.Equal(0f, Alpha("Waiting"));
+        Assert.Equal(0f, Play.Alpha("Waiting"));
         Assert.False(Play.Get<Image>("Waiting").raycastTarget);
     }
 

@@ -7,11 +7,7 @@ using Xunit;
 
 public class MenuTests
 {
-    static float Alpha(string path) => Play.Get<CanvasGroup>(path).alpha;
-
     static float ImageAlpha(string path) => Play.Get<Image>(path).color.a;
-
-    static string SavePath => Path.Combine(Play.SaveDir, "Save.dat");
 
     // ---- jobs ----
 
@@ -19,14 +15,14 @@ public class MenuTests
     public void FirstLaunchShowsSloganOverlayCreatesSaveSignsInPlaysMusicThenFades()
     {
         Play.Start(frames: 0);
-        Assert.Equal(1f, Alpha("LoadingScence"));
+        Assert.Equal(1f, Play.Alpha("LoadingScence"));
         Assert.Contains(Play.Get<Text>("LoadingScence/Slogan").text, GameDefineConst.slowgans);
 
         Host.Frames(320);
-        Assert.True(File.Exists(SavePath));
+        Assert.True(File.Exists(Play.SavePath));
         Assert.True(Play.Printed("Play Games: signed in"));
         Assert.True(Play.Printed("plays bgm_menu"));
-        Assert.Equal(0f, Alpha("LoadingScence"));
+        Assert.Equal(0f, Play.Alpha("LoadingScence"));
     }
 
     [Fact]
@@ -36,12 +32,12 @@ public class MenuTests
         Play.Do("drag -600", "wait 180");
         Assert.Equal(0f, Play.Find("Map1").transform.position.x, 0);
         Assert.Equal(1f, Play.Find("Map1").transform.localScale.x, 2);
-        Assert.Equal(1f, Alpha("Map1/Play"), 2);
+        Assert.Equal(1f, Play.Alpha("Map1/Play"), 2);
         Assert.Equal(0f, ImageAlpha("Map1/ImageMask"), 2);
         foreach (string other in new[] { "Map0", "Map2", "Map3" })
         {
             Assert.Equal(0.8f, Play.Find(other).transform.localScale.x, 2);
-            Assert.Equal(0f, Alpha(other + "/Play"));
+            Assert.Equal(0f, Play.Alpha(other + "/Play"));
             Assert.True(ImageAlpha(other + "/ImageMask") > 0.99f);
         }
     }
@@ -51,8 +47,8 @@ public class MenuTests
     {
         Play.Start();
         Play.Do("click Map0/HardNoneActive");
-        Assert.Equal(1f, Alpha("Map0/Hard"));
-        Assert.Equal(0f, Alpha("Map0/Normal"));
+        Assert.Equal(1f, Play.Alpha("Map0/Hard"));
+        Assert.Equal(0f, Play.Alpha("Map0/Normal"));
         Assert.False(Play.Get<Button>("Map0/HardNoneActive").interactable);
         Assert.True(Play.Get<Button>("Map0/NormalNoneActive").interactable);
         Assert.Equal(1, Play.Count("plays sfx_button"));
@@ -67,13 +63,13 @@ public class MenuTests
         Play.Start();
         Play.Do("click Map0/Play");
         Assert.True(Play.Find("IntroStory/Page0").activeSelf);
-        Assert.Contains("\"_has_show_intro_story\":true", File.ReadAllText(SavePath));
+        Assert.Contains("\"_has_show_intro_story\":true", File.ReadAllText(Play.SavePath));
         Assert.True(Play.Printed("[analytics] PLAY EASY=SAPA"));
 
         Play.Start(keepSave: true);
         Play.Do("drag -600", "wait 120", "click Map1/SuperbNoneActive", "click Map1/Play", "wait 5");
         Assert.Null(Host.Find("IntroStory/Page0"));
-        Assert.True(Alpha("LoadingScence") > 0);
+        Assert.True(Play.Alpha("LoadingScence") > 0);
         Assert.True(Play.Printed("[analytics] PLAY HARD=MEKONG"));
         Assert.False(Play.Printed("[scene] GamePlay loaded"));
         Play.Do("wait 60");
@@ -109,7 +105,7 @@ public class MenuTests
         Play.Start();
         Play.Do("wait 120"); // the start's music fades end
         Play.Do("click SettingButton", "wait 25");
-        Assert.Equal(1f, Alpha("Setting"));
+        Assert.Equal(1f, Play.Alpha("Setting"));
         Assert.Equal(1f, Play.Find("SettingPanel").transform.localScale.x, 3);
 
         Play.Do("click Sound", "click Notify", "click Music", "wait 10");
@@ -130,7 +126,7 @@ public class MenuTests
         Assert.True(Play.Printed("[open url] mailto:"));
 
         Play.Do("click Close", "wait 25");
-        Assert.Equal(0f, Alpha("Setting"));
+        Assert.Equal(0f, Play.Alpha("Setting"));
         Assert.False(Play.Get<CanvasGroup>("Setting").blocksRaycasts);
     }
 
@@ -139,14 +135,14 @@ public class MenuTests
     {
         Play.Start();
         Play.Do("click CreditButton", "wait 15");
-        Assert.Equal(1f, Alpha("Credit"));
+        Assert.Equal(1f, Play.Alpha("Credit"));
         Scrollbar bar = Play.Get<Scrollbar>("CreditScrollbar");
         float opened = bar.value;
         Play.Do("wait 60");
         Assert.True(bar.value < opened - 0.03f, $"scrollbar {opened} -> {bar.value}");
 
         Play.Do("click CreditClose", "wait 15");
-        Assert.Equal(0f, Alpha("Credit"));
+        Assert.Equal(0f, Play.Alpha("Credit"));
         float closed = bar.value;
         Play.Do("wait 30");
         Assert.Equal(closed, bar.value);
@@ -190,8 +186,8 @@ public class MenuTests
         Play.Start();
         Play.Do("click Map0/Normal", "wait 20");
         Assert.Equal(0, Play.Count("plays sfx_button"));
-        Assert.Equal(1f, Alpha("Map0/Normal"));
-        Assert.Equal(0f, Alpha("Map0/NormalNoneActive"));
+        Assert.Equal(1f, Play.Alpha("Map0/Normal"));
+        Assert.Equal(0f, Play.Alpha("Map0/NormalNoneActive"));
         Assert.Equal(0, MenuScrollController.instance.GetModeCurrent(0));
     }
 

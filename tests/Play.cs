@@ -45,6 +45,10 @@ public static class Play
 
     public static T Get<T>(string path) => Find(path).GetComponent<T>();
 
+    public static float Alpha(string path) => Get<CanvasGroup>(path).alpha;
+
+    public static string SavePath => Path.Combine(SaveDir, "Save.dat");
+
     public static bool Printed(string text) => Host.Output.Any(l => l.Contains(text));
 
     public static int Count(string text) => Host.Output.Count(l => l.Contains(text));

@@ -14,16 +14,12 @@ public class ResultTests
 {
     static PlayerController Hero => PlayerController.player;
 
-    static string SavePath => Path.Combine(Play.SaveDir, "Save.dat");
-
     static string Txt(string path) => Play.Get<Text>(path).text;
 
     /// <summary>
     /// A figure on screen; a tally row left blank (its score was 0, so it never counted) reads 0.
     /// </summary>
     static int Num(string path) => Txt(path) == "" ? 0 : int.Parse(Txt(path));
-
-    static float Alpha(string path) => Play.Get<CanvasGroup>(path).alpha;
 
     static string Anim(GameObject g) => g.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0).Animation.Name;
 
@@ -116,8 +112,8 @@ public class ResultTests
         Assert.False(obstacle.GetComponent<CapsuleCollider2D>().enabled);
         Until(() => hero.skeleton.A < 1, 20);
         Play.Do("wait 70");
-        Assert.Equal(0f, Alpha("Live3"));
-        Assert.Equal(1f, Alpha("Live2"));
+        Assert.Equal(0f, Play.Alpha("Live3"));
+        Assert.Equal(1f, Play.Alpha("Live2"));
         Play.Do("wait 60");
         Assert.Equal(1f, hero.skeleton.A);
         Assert.Equal("run", Anim(Hero.gameObject));
@@ -126,7 +122,7 @@ public class ResultTests
         Assert.True(PopUp(GameDefineConst.CACHE_SCORE_OF_MONSTER));
         Play.Do("wait 15");
         Assert.True(Hero.transform.position.y > 1.8f, "bounce to " + Hero.transform.position.y);
-        Assert.Equal(1f, Alpha("Live2"));
+        Assert.Equal(1f, Play.Alpha("Live2"));
         Play.Do("wait 90");
         Assert.True(monster == null);
     }
@@ -140,14 +136,14 @@ public class ResultTests
         Assert.True(banner.enabled && banner.AnimationState.GetCurrent(0).Animation.Name == "animation");
         Assert.False(Play.Get<SkeletonGraphic>("animCompleted").enabled);
         Play.Do("wait 70");
-        Assert.Equal(0f, Alpha("Live1"));
+        Assert.Equal(0f, Play.Alpha("Live1"));
 
         TallyDone();
         int total = Num("TotalScoreText");
         Assert.Equal(Rows.Sum(Num), total);
         Assert.True(Num("RunScoreText") > 0 && Num("TrashScoreText") > 0 && Num("BonusScoreText") > 0);
         Assert.Equal(total, Num("TotalScoreBestText"));
-        Assert.Contains("\"scoreLevelVer1\":[" + total + ",", File.ReadAllText(SavePath));
+        Assert.Contains("\"scoreLevelVer1\":[" + total + ",", File.ReadAllText(Play.SavePath));
         Play.Do("wait 5");
         Assert.Equal("Nhất", Txt("LeaderboardRank/RankText"));
         Assert.True(Play.Printed("reported to lb_sapa_easy for p_Tester, new best"));
@@ -218,7 +214,7 @@ public class ResultTests
         void Loads(string button, string scene, int times)
         {
             Play.Do("click " + button, "wait 20");
-            Assert.True(Alpha("LoadingScence") > 0);
+            Assert.True(Play.Alpha("LoadingScence") > 0);
             Play.Do("wait 60");
             Assert.Equal(times, Play.Count("[scene] " + scene + " loaded"));
             Play.Do("wait 300");
@@ -243,7 +239,7 @@ public class ResultTests
         Assert.True(Num("Score") > 0);
         int segments = Host.Objects().Count(g => g.name == "Sapa_End(Clone)");
         Play.Do("click StartButton", "wait 50");
-        Assert.Equal(0f, Alpha("StartButton"));
+        Assert.Equal(0f, Play.Alpha("StartButton"));
         Assert.Equal(0, Num("Score"));
         Assert.Equal(2 * segments, Host.Objects().Count(g => g.name == "Sapa_End(Clone)"));
     }
@@ -303,10 +299,10 @@ public class ResultTests
         Assert.False(monsters[0].GetComponent<CapsuleCollider2D>().enabled);
         Assert.False(PopUp(GameDefineConst.CACHE_SCORE_OF_MONSTER));
         Play.Do("wait 70");
-        Assert.Equal(0f, Alpha("Live3"));
+        Assert.Equal(0f, Play.Alpha("Live3"));
         LandOn(monsters[1]);
         Play.Do("wait 70");
-        Assert.Equal(1f, Alpha("Live2"));
+        Assert.Equal(1f, Play.Alpha("Live2"));
     }
 
     [Fact]
@@ -320,12 +316,12 @@ public class ResultTests
         Assert.False(monsters[0].GetComponent<CapsuleCollider2D>().enabled);
         Assert.Equal(1, Play.Count("sfx_hit_monster"));
         Play.Do("wait 80");
-        Assert.Equal(1f, Alpha("Live2"));
+        Assert.Equal(1f, Play.Alpha("Live2"));
 
         monsters[1].transform.position = Hero.transform.position + new Vector3(1.5f, 0, 0);
         Play.Do("wait 90");
         Assert.Equal(2, Play.Count("sfx_hit_monster"));
-        Assert.Equal(0f, Alpha("Live2"));
+        Assert.Equal(0f, Play.Alpha("Live2"));
     }
 
     [Fact]
@@ -339,7 +335,7 @@ public class ResultTests
         TallyDone();
         Assert.True(Num("TotalScoreText") < 999999);
         Assert.Equal(999999, Num("TotalScoreBestText"));
-        Assert.Contains("\"scoreLevelVer1\":[999999,", File.ReadAllText(SavePath));
+        Assert.Contains("\"scoreLevelVer1\":[999999,", File.ReadAllText(Play.SavePath));
         Assert.False(Play.Printed("reported to lb_sapa_easy"));
     }
 }
