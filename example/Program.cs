@@ -12,8 +12,7 @@ public static class Program
 {
     public static void Main()
     {
-        Scenes.Register();
-        Host.LoadScene(GameDefineConst.GAME_SCENCE_MENU);
+        Scenes.Start();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
