@@ -25,6 +25,7 @@ public class CreditController : MonoBehaviour
     private CanvasScaler cvScale;
 
     private bool creditIsOpen;
+    private bool creditFadeIn;
 
     public float _moving_offset = 0.001f;
     private float begin_scroll_bar_size;
@@ -70,12 +71,16 @@ public class CreditController : MonoBehaviour
         creditIsOpen = false;
     }
 
+    /// <summary>
+    /// A newer fade stops an older one at its next step.
+    /// </summary>
     IEnumerator CreditEffectFadeInOut(bool fadein)
     {
+        creditFadeIn = fadein;
         if (fadein)
         {
             LeanTween.scale(parentPanel.gameObject, Vector3.one, 0.3F).setEaseInOutSine();
-            while (cvGroup.alpha < 1)
+            while (cvGroup.alpha < 1 && creditFadeIn)
             {
                 // Fades 0.1 per frame, so about ten frames, independent of the 0.3 second scale
                 // tween.
@@ -91,7 +96,7 @@ public class CreditController : MonoBehaviour
         else
         {
             LeanTween.scale(parentPanel.gameObject, Vector3.zero, 0.3F).setEaseInOutSine();
-            while (cvGroup.alpha > 0)
+            while (cvGroup.alpha > 0 && !creditFadeIn)
             {
                 cvGroup.alpha += -0.1F;
                 if (cvGroup.alpha <= 0)

@@ -337,6 +337,7 @@ public class EffectManager : MonoBehaviour
                         anim.enabled = true;
                         effAnimCurrent = anim;
                         effAnimCurrent.AnimationState.SetAnimation(0, "animation", false);
+                        effAnimCurrent.AnimationState.Complete -= LoseAnimationState_End;
                         effAnimCurrent.AnimationState.Complete += LoseAnimationState_End;
                         effAnimCurrent_rt = effAnimCurrent.gameObject.GetComponent<RectTransform>();
                     }
@@ -361,6 +362,7 @@ public class EffectManager : MonoBehaviour
                         anim.enabled = true;
                         effAnimCurrent = anim;
                         effAnimCurrent.AnimationState.SetAnimation(0, "01_appear", false);
+                        effAnimCurrent.AnimationState.Complete -= WinAnimationState_End;
                         effAnimCurrent.AnimationState.Complete += WinAnimationState_End;
                         effAnimCurrent_rt = effAnimCurrent.gameObject.GetComponent<RectTransform>();
                     }
@@ -379,11 +381,13 @@ public class EffectManager : MonoBehaviour
     /// <summary>
     /// With awake true, caches the result elements by tag or name and parks them off screen: rows
     /// left by 1.5 screen heights, totals and buttons half a screen height below, share panel a
-    /// screen width to the right. Otherwise it resets them to those spots and shows the screen.
+    /// screen width to the right. Otherwise it resets them to those spots, puts the banner back at
+    /// y 0 and full scale for EffectResultStart, and shows the screen.
     /// </summary>
     void ResultInit(bool awake)
     {
         _is_show_leader_board_rank = false;
+        _leader_board_rank = 0;
         totalScoreCount = 0;
         if (awake)
         {
@@ -477,6 +481,8 @@ public class EffectManager : MonoBehaviour
             totalScoreBest.anchoredPosition = new Vector2(totalScoreBest.anchoredPosition.x, -Screen.height * 0.5f);
             resultButton.anchoredPosition = new Vector2(resultButton.anchoredPosition.x, -Screen.height * 0.5f);
             panelshare.anchoredPosition = new Vector2(Screen.width, panelshare.anchoredPosition.y);
+            effAnimCurrent_rt.anchoredPosition = new Vector2(effAnimCurrent_rt.anchoredPosition.x, 0f);
+            effAnimCurrent.transform.localScale = Vector3.one;
 
             // Random.Range with ints excludes the upper bound, so this gives -12, -8, -4, 0, 4 or
             // 8 degrees; 0 is replaced by -9 so the panel is always tilted. Rotate adds to the
@@ -1069,14 +1075,14 @@ public class EffectManager : MonoBehaviour
         effAnimCurrent_rt.anchoredPosition = new Vector2(0f, 220f);
         effAnimCurrent.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
 
-        runScore.anchoredPosition = new Vector2(0f, runScore.transform.position.y);
-        trashScore.anchoredPosition = new Vector2(0f, trashScore.transform.position.y);
-        enemyScore.anchoredPosition = new Vector2(0f, enemyScore.transform.position.y);
-        bonusScore.anchoredPosition = new Vector2(0f, bonusScore.transform.position.y);
+        runScore.anchoredPosition = new Vector2(0f, runScore.anchoredPosition.y);
+        trashScore.anchoredPosition = new Vector2(0f, trashScore.anchoredPosition.y);
+        enemyScore.anchoredPosition = new Vector2(0f, enemyScore.anchoredPosition.y);
+        bonusScore.anchoredPosition = new Vector2(0f, bonusScore.anchoredPosition.y);
         totalScore.anchoredPosition = new Vector2(0f, 0f);
         totalScoreBest.anchoredPosition = new Vector2(0f, 0f);
         resultButton.anchoredPosition = new Vector2(0f, 0f);
-        panelshare.anchoredPosition = new Vector2(450f, panelshare.transform.position.y);
+        panelshare.anchoredPosition = new Vector2(450f, panelshare.anchoredPosition.y);
 
         float rz = UnityEngine.Random.Range(-3, 3) * (float)4.0;
         if (rz == 0)
@@ -1142,7 +1148,7 @@ public class EffectManager : MonoBehaviour
                 LogHighScore();
             }
 
-            GoogleService._this.ReportScore(SaveDataController.instance.saveDetail.scoreLevelVer1[level],
+            GoogleService._this.ReportScore(GameManager.gameManage.newHighScore,
                  GameDesign.Instance._FileLeaderBoard._SheetiOS._propertyDetail[level].GG_Leaderboard_ID, (bool success) =>
             {
             });

@@ -32,6 +32,7 @@ public class LeaderBoardController : MonoBehaviour
     private SkeletonGraphic loadingAnim;
     private Image loadingWaitingImg;
     private CanvasGroup loadingcv;
+    private bool loadingFadeIn, panelFadeIn;
 
     private static System.Action<bool> rs;
 
@@ -174,7 +175,7 @@ public class LeaderBoardController : MonoBehaviour
         LeaderBoardLoad(mapCur, modeCur);
         parentPanel.localScale = Vector3.zero;
         StartCoroutine(LeaderBoardEffectFadeInOut(true));
-        UserContent.transform.position = Vector3.zero;
+        UserContent.anchoredPosition = Vector2.zero;
     }
 
     private void Update()
@@ -292,16 +293,18 @@ public class LeaderBoardController : MonoBehaviour
 
     /// <summary>
     /// Each fade step runs once per frame rather than per second, so the fade-in (+0.08) takes
-    /// about 13 frames and the fade-out (-0.05) about 20, whatever the frame rate.
+    /// about 13 frames and the fade-out (-0.05) about 20, whatever the frame rate. A newer fade
+    /// stops an older one at its next step.
     /// </summary>
     IEnumerator LeaderBoardEffectFadeInOut(bool fadein)
     {
+        panelFadeIn = fadein;
         if (fadein)
         {
             // The one-frame delay of 0.016 lets the zero scale set in LeaderBoardInit take effect
             // before the tween starts.
             LeanTween.scale(parentPanel.gameObject, Vector3.one, 0.3f).setDelay(0.016f).setEaseInOutSine();
-            while (cvGroup.alpha < 1)
+            while (cvGroup.alpha < 1 && panelFadeIn)
             {
                 cvGroup.alpha += 0.08f;
                 if (cvGroup.alpha >= 1)
@@ -314,7 +317,7 @@ public class LeaderBoardController : MonoBehaviour
         else
         {
             LeanTween.scale(parentPanel.gameObject, Vector3.zero, 0.3f).setEaseInOutSine();
-            while (cvGroup.alpha > 0)
+            while (cvGroup.alpha > 0 && !panelFadeIn)
             {
                 cvGroup.alpha += -0.05f;
                 if (cvGroup.alpha <= 0)
@@ -474,15 +477,17 @@ public class LeaderBoardController : MonoBehaviour
 
     /// <summary>
     /// The spinner's alpha follows the canvas group's alpha. The loading image blocks raycasts from
-    /// the start of the fade-in until the fade-out reaches zero.
+    /// the start of the fade-in until the fade-out reaches zero. A newer fade stops an older one
+    /// at its next step.
     /// </summary>
     IEnumerator LoadingEffectStart(bool fadein)
     {
+        loadingFadeIn = fadein;
         Color animcl = loadingAnim.color;
         if (fadein)
         {
             loadingWaitingImg.raycastTarget = true;
-            while (loadingcv.alpha < 1)
+            while (loadingcv.alpha < 1 && loadingFadeIn)
             {
                 loadingcv.alpha += 0.1f;
                 if (loadingcv.alpha >= 1)
@@ -496,7 +501,7 @@ public class LeaderBoardController : MonoBehaviour
         }
         else
         {
-            while (loadingcv.alpha > 0)
+            while (loadingcv.alpha > 0 && !loadingFadeIn)
             {
                 loadingcv.alpha += -0.1f;
                 if (loadingcv.alpha <= 0)

@@ -340,13 +340,13 @@ public class MenuScrollController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Steps alpha by 0.06 per frame, about 17 frames for a full fade. Overlapping fades on one
-	/// image each run on with their own copy of the colour.
+	/// Steps alpha by 0.06 per frame, about 17 frames for a full fade. A fade stops early once its
+	/// mode is chosen again or left, so the fade that the last choice started wins.
 	/// </summary>
 	IEnumerator EffectFadeLocationBG(int map, int mode, bool fadein) {
 		if (fadein) {
 			Color cl = bgLoaction[map * 3 + mode].color;
-			while (cl.a < 1f) {
+			while (cl.a < 1f && mapModeCur[map] == mode) {
 				cl.a += 0.06f;
 				if (cl.a >= 1f) {
 					cl.a = 1f;
@@ -356,7 +356,7 @@ public class MenuScrollController : MonoBehaviour
 			}
 		} else {
 			Color cl = bgLoaction[map * 3 + mode].color;
-			while (cl.a > 0f) {
+			while (cl.a > 0f && mapModeCur[map] != mode) {
 				cl.a += -0.06f;
 				if (cl.a <= 0f) {
 					cl.a = 0f;

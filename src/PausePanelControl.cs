@@ -135,9 +135,9 @@ public class PausePanelControl : MonoBehaviour
         _button_panel_moving_current_duration = 0f;
 
         _fill_dark_current_duration = 0;
-        _fill_dark_start_opacity = _fill_dark_image.color.a;
+        _fill_dark_start_opacity = _fill_dark_image.color.a * 255;
         _fill_dark_target_opacity = 0f;
-        _fill_dark_offset = _fill_dark_start_opacity - _fill_dark_target_opacity;
+        _fill_dark_offset = _fill_dark_target_opacity - _fill_dark_start_opacity;
     }
 
     /// <summary>
@@ -154,9 +154,10 @@ public class PausePanelControl : MonoBehaviour
 
             // Time is clamped to the duration, so the last frame lands exactly on the target
             // value.
-            output = (float) Quart.EaseInOut(_fill_dark_current_duration > _fill_dark_duration ? _fill_dark_duration : _fill_dark_current_duration, 0, _fill_dark_offset, _fill_dark_duration);
+            output = (float) Quart.EaseInOut(_fill_dark_current_duration > _fill_dark_duration ? _fill_dark_duration : _fill_dark_current_duration, _fill_dark_start_opacity, _fill_dark_offset, _fill_dark_duration);
             
-            // The eased value is divided by 255 to turn it into Color's 0 to 1 alpha.
+            // The eased value, from start to target opacity, is divided by 255 to turn it into
+            // Color's 0 to 1 alpha.
             _fill_dark_image.color = new Color(_fill_dark_image.color.r, _fill_dark_image.color.g, _fill_dark_image.color.b, output / 255);
             
             return false;

@@ -34,6 +34,10 @@ public class ShareScreenShotIntent : MonoBehaviour
         Texture2D screenTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, true);
         screenTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         screenTexture.Apply();
+        buttonShare.enabled = true;
+        bgImage.enabled = true;
+        textImage.enabled = true;
+        shareImage.enabled = true;
         if (!Application.isEditor)
         {
             string levelmap = string.Empty;
@@ -87,6 +91,7 @@ public class ShareScreenShotIntent : MonoBehaviour
                 currentActivity.Call("startActivity", intentObject);
 #endif
         }
+        Destroy(screenTexture);
         isProcessing = false;
     }
 }

@@ -121,9 +121,9 @@ public class TutorialController : MonoBehaviour
         _panel_1.SetActive(true);
         _panel_moving_current_duration = 0; //current duration
         _panel_start_position_x = _main_panel.anchoredPosition.x; //start position x
-        // Moves by -2668 minus the current x, so from -1334 the panel comes back to x = 0.
-        _panel_target_position_x = -1334 * 2; //target position x
-        _panel_moving_offset_x = _panel_target_position_x - _panel_start_position_x; //moving offset on x-axis
+        // Moves by the current x, so from -1334 or from mid-slide the panel comes back to x = 0.
+        _panel_target_position_x = 0; //target position x
+        _panel_moving_offset_x = _panel_start_position_x - _panel_target_position_x; //moving offset on x-axis
 
         _current_state = TutorialState.ON_MOVING_LEFT;
     }

@@ -220,7 +220,10 @@ public class GamePlayTests
         Assert.Equal(x, X("Hero"));
         Assert.Equal(score, Score);
 
-        Play.Do("click PauseButtons/Resume", "wait 70");
+        // The buttons slide away first, then the dark fades out.
+        Play.Do("click PauseButtons/Resume", "wait 44");
+        Assert.InRange(Play.Get<Image>("PauseDark").color.a, 0.2f, 0.5f);
+        Play.Do("wait 26");
         Assert.False(GameManager.gameManage._is_pause_game);
         Assert.Null(Host.Find("PauseButtons"));
         Assert.Null(Host.Find("PauseDark"));

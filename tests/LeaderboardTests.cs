@@ -163,6 +163,40 @@ public class LeaderboardTests
     }
 
     [Fact]
+    public void AFailedScoreLoadGivesFailureAndNoRecords()
+    {
+        Play.Start();
+        EX_Function.instance.ClearListUserRecord();
+        bool? loaded = null;
+        (bool ok, int rank)? got = null;
+        Service.LoadScore("", ok => loaded = ok);
+        Service.GetUserLeaderBoardRank("", (ok, rank) => got = (ok, rank));
+        Play.Do("wait 35");
+        Assert.False(loaded);
+        Assert.Empty(EX_Function.instance.ListUserRecord);
+        Assert.Equal((false, 0), got);
+    }
+
+    [Fact]
+    public void ReopeningOrSwitchingModeMidFadeEndsOnTheLatestFade()
+    {
+        Play.Start();
+        Play.Do("click Map0/Rank", "wait 33");
+        Assert.InRange(Play.Alpha("Waiting"), 0.05f, 0.95f);
+        Play.Do("click LeaderboardPanel/HardNoneActive", "wait 20");
+        Assert.Equal(1f, Play.Alpha("Waiting"));
+        Play.Do("wait 60");
+        Assert.Equal(0f, Play.Alpha("Waiting"));
+        Assert.False(Play.Get<Image>("Waiting").raycastTarget);
+
+        Play.Do("click LbClose", "wait 5", "click Map0/Rank", "wait 60");
+        Assert.Equal(1f, Play.Alpha("Leaderboard"));
+        Assert.True(Play.Get<CanvasGroup>("Leaderboard").blocksRaycasts);
+        Play.Do("click LbClose", "wait 60");
+        Assert.Equal(0f, Play.Alpha("Leaderboard"));
+    }
+
+    [Fact]
     public void ManualSignInAfterAFailureOpensThePlayGamesScreensAndAchievements()
     {
         Play.Start(player: "");

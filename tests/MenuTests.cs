@@ -55,6 +55,11 @@ public class MenuTests
         Play.Do("wait 20");
         Assert.Equal(1f, ImageAlpha("Map0/ImageBGMed"));
         Assert.Equal(0f, ImageAlpha("Map0/ImageBGEasy"));
+
+        // Back to Hard while its fade-out still runs: it ends shown, Normal's hidden.
+        Play.Do("click Map0/NormalNoneActive", "wait 5", "click Map0/HardNoneActive", "wait 40");
+        Assert.Equal(1f, ImageAlpha("Map0/ImageBGMed"));
+        Assert.Equal(0f, ImageAlpha("Map0/ImageBGEasy"));
     }
 
     [Fact]

@@ -257,6 +257,7 @@ public class ResultTests
         Assert.True(Play.Printed("EXTRA_TEXT, I scored " + best + " on the Sapa Run"));
         Assert.True(Play.Printed("file://" + png));
         Assert.True(Play.Printed("[analytics] SHARE share_click="));
+        Assert.True(Play.Get<Image>("ShareButton").enabled && Play.Get<Image>("panelShare").enabled && Play.Get<Image>("ImgShare").enabled);
     }
 
     // ---- rules ----
@@ -322,6 +323,34 @@ public class ResultTests
         Play.Do("wait 90");
         Assert.Equal(2, Play.Count("sfx_hit_monster"));
         Assert.Equal(0f, Play.Alpha("Live2"));
+    }
+
+    [Fact]
+    public void ASecondLossInTheSameSceneHoldsTheBannerAsLongAndTalliesAgain()
+    {
+        Run();
+        Fall();
+        float start = Time.time;
+        TallyDone();
+        float first = Time.time - start;
+        int total = Num("TotalScoreText");
+        start = Time.time;
+        EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_LOSE);
+        TallyDone();
+        Assert.InRange(Time.time - start, first - 0.1f, first + 0.1f);
+        Assert.Equal(total, Num("TotalScoreText"));
+    }
+
+    [Fact]
+    public void ANewBestIsReportedAndRankedWithoutTheSaveController()
+    {
+        Run(cheat: -1);
+        SaveDataController.instance = null;
+        Until(() => Play.Printed("MusicChanel plays bgm_lose"));
+        TallyDone();
+        Play.Do("wait 5");
+        Assert.True(Play.Printed("reported to lb_sapa_easy for p_Tester, new best"));
+        Assert.Equal("Nhất", Txt("LeaderboardRank/RankText"));
     }
 
     [Fact]

@@ -65,5 +65,8 @@ namespace GooglePlayGames.BasicApi
 
 		/// <summary>The signed-in player's own entry (rank 0 and "0" when they have no score).</summary>
 		public IScore PlayerScore { get; internal set; }
+
+		/// <summary>False when the load failed: not signed in, or no leaderboard id.</summary>
+		public bool Valid { get; internal set; }
 	}
 }

@@ -212,6 +212,7 @@ namespace GooglePlayGames
 			LeaderboardScoreData data = new LeaderboardScoreData();
 			data.Scores = top;
 			data.PlayerScore = mine;
+			data.Valid = PlayerId != null && !string.IsNullOrEmpty(leaderboardId);
 			LogDebug("Play Games: LoadScores " + leaderboardId + ", " + top.Length + " rows, own rank " + mine.rank);
 			// The scores come back a moment later, as over the network.
 			if (callback != null) UnityEngine.Engine.Later(0.5f, () => callback(data));

@@ -183,7 +183,8 @@ namespace Pine.Unity
 
 		/// <summary>
 		/// Adds records for the top 100 all-time public scores, then adds the signed-in player once
-		/// if they were not among them. onCompleted is true only after the scores arrive.
+		/// if they were not among them. onCompleted is true only after the scores arrive, and false
+		/// with no records when the load fails.
 		/// </summary>
 		public void LoadScore(string leaderBoardID, Action<bool> onCompleted)
 		{
@@ -198,6 +199,11 @@ namespace Pine.Unity
 						LeaderboardTimeSpan.AllTime,
 						(data) =>
 						{
+							if (!data.Valid)
+							{
+								onCompleted.Invoke(false);
+								return;
+							}
 							Debug.Log("<>==#### LOAD SCORE: " + data.Scores.Length);
 
 							bool userInserted = false;
@@ -208,10 +214,9 @@ namespace Pine.Unity
 								// Entries with rank 0 are not added.
 								if (item.rank != 0)
 								{
-									int score = 0;
-									// A formattedValue that does not parse as an int, e.g. one
-									// with grouping separators, leaves score at 0.
-									int.TryParse(item.formattedValue, out score);
+									// The raw value, as formattedValue may hold grouping
+									// separators or a time format.
+									int score = (int)item.value;
 
 									var user = new EX_Function.UserRecords();
 									user.UserID = item.userID;
@@ -245,8 +250,7 @@ namespace Pine.Unity
 								var me = data.PlayerScore;
 								Debug.LogFormat("me {0} score {1} rand {2}", me.userID, me.formattedValue, me.rank);
 
-								int score = 0;
-								int.TryParse(me.formattedValue, out score);
+								int score = (int)me.value;
 
 								EX_Function.instance.AddUserRecord(me.userID, "...", score, me.rank, true);
 							}
@@ -266,7 +270,7 @@ namespace Pine.Unity
 
 		/// <summary>
 		/// Same query as LoadScore, but only the player's rank is returned; 0 means they were not
-		/// in the 100 scores fetched.
+		/// in the 100 scores fetched, and a failed load gives false and 0.
 		/// </summary>
 		public void GetUserLeaderBoardRank(string leaderBoardID, Action<bool, int> actionCallback)
 		{
@@ -281,6 +285,11 @@ namespace Pine.Unity
 						LeaderboardTimeSpan.AllTime,
 						(data) =>
 						{
+							if (!data.Valid)
+							{
+								actionCallback.Invoke(false, 0);
+								return;
+							}
 							Debug.Log("<>==#### LOAD SCORE: " + data.Scores.Length);
 
 

@@ -126,13 +126,9 @@ namespace Pine.Unity
 						IScore player = leader.localUserScore;
 						str += "\t id:" + player.userID + " value:" + player.formattedValue + " date:" + player.date + " rank:" + player.rank + "\n";
 
-						string str_score = player.formattedValue;
-						// Separators are stripped before parsing, e.g. "1,234" becomes 1234.
-						str_score = str_score.Replace(",", string.Empty);
-						str_score = str_score.Replace(".", string.Empty);
-
-						// Any other non-digit character makes long.Parse throw.
-						long long_score = long.Parse(str_score);
+						// The raw value, as formattedValue may hold spaces, other separators or
+						// a time format.
+						long long_score = player.value;
 						EX_Function.instance.AddUserRecord(player.userID, "Me", long_score, (int)player.rank, true);
 
 						str = "Leaderboard:\n";
@@ -152,11 +148,7 @@ namespace Pine.Unity
 								{
 									i++;
 
-									string str_score2 = score.formattedValue;
-									str_score2 = str_score2.Replace(",", string.Empty);
-									str_score2 = str_score2.Replace(".", string.Empty);
-
-									long long_score2 = long.Parse(str_score2);
+									long long_score2 = score.value;
 
 									EX_Function.instance.AddUserRecord(score.userID, "Player", long_score2, (int)score.rank, false);
 								}
