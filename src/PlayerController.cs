@@ -275,7 +275,7 @@ public class PlayerController : MonoBehaviour
             {
                 secondCount -= time_score;
                 EffectManager.effectManage.AddScore(1, 0, new Vector3(0f, 0f, 0), 0f);
-                RunSpeed += 0.01f;
+                RunSpeedOld += 0.01f;
             }
 
             float scaleShadow = 1f;

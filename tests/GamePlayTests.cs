@@ -167,14 +167,16 @@ public class GamePlayTests
         Play.Do("wait 100");
         Assert.Equal(0f, Play.Alpha("EffectUI"));
         Assert.True(sun.isPlaying);
-        float hero = X("Hero"), cam = X("Main Camera");
+        float hero = X("Hero"), cam = X("Main Camera"), speed = PlayerController.player.GetSpeed();
         int score = Score;
         float Layers() => Host.Objects().Where(g => g.activeInHierarchy && g.name == "SapaNear(Clone)").Max(g => g.transform.position.x);
         float layers = Layers();
         Play.Do("wait 60");
         float scale = PlayerController.player.RunSpeedScale;
         Assert.InRange(scale, 0.9f, 1.8f);
-        Assert.Equal(Design._SheetLevel_Speed._propertyDetail[GameDefineConst.GAME_LEVEL_SAPA].Speed * scale, Body.velocity.x, 2);
+        Assert.True(speed > Design._SheetLevel_Speed._propertyDetail[GameDefineConst.GAME_LEVEL_SAPA].Speed, "speed " + speed);
+        Assert.True(PlayerController.player.GetSpeed() > speed + 0.3f, $"speed {speed} -> {PlayerController.player.GetSpeed()}"); // 0.01 a score tick
+        Assert.Equal(PlayerController.player.GetSpeed() * scale, Body.velocity.x, 2);
         Assert.True(X("Hero") > hero + 3, $"hero {hero} -> {X("Hero")}");
         Assert.True(X("Main Camera") > cam + 3, $"camera {cam} -> {X("Main Camera")}");
         Assert.True(Score > score, $"score {score} -> {Score}");

@@ -235,7 +235,7 @@ public class ResultTests
         Loads("ResultBt/Home", "Menu", 3);
 
         Loads("Map0/Play", "GamePlay", 5);
-        Play.Do("wait 120");
+        Play.Do("wait 60");
         Assert.True(Num("Score") > 0);
         int segments = Host.Objects().Count(g => g.name == "Sapa_End(Clone)");
         Play.Do("click StartButton", "wait 50");
@@ -267,8 +267,8 @@ public class ResultTests
     {
         // Superb is mode 2 (hard); Hard_0 has trash, a bin, a monster and an obstacle.
         Run(mode: "Superb");
-        Until(() => Play.Printed("sfx_score_x1"));
         LandOn(Tagged("Enemy").First());
+        Until(() => Play.Printed("sfx_score_x1"));
         Fall();
         TallyDone();
         Assert.Equal(HardSheet(GameDefineConst.DEFINE_SCORE_OF_TRASH), Num("TrashScoreText"));
