@@ -34,7 +34,8 @@ public class PineGameObject : MonoBehaviour
     /// </summary>
     protected void CreateSingleton<T>(ref T instance, bool isDontDestroyOnUnload = false, bool isDeleteDuplicate = false) where T : class
     {
-        if (instance == null)
+        // Compared as a Unity object, so one destroyed with its scene counts as none.
+        if ((instance as Object) == null)
         {
             instance = this as T;
 

@@ -23,6 +23,12 @@ public class MenuTests
         Assert.True(Play.Printed("Play Games: signed in"));
         Assert.True(Play.Printed("plays bgm_menu"));
         Assert.Equal(0f, Play.Alpha("LoadingScence"));
+
+        // A singleton whose object is gone gives way to the next one.
+        UnityEngine.Object.Destroy(SoundManager.soundManager.gameObject);
+        Host.Frames(1);
+        SoundManager next = new GameObject("SoundManager").AddComponent<SoundManager>();
+        Assert.Same(next, SoundManager.soundManager);
     }
 
     [Fact]
