@@ -39,6 +39,10 @@ public class GameDesign
 	 * Load all Data
 	 */
 	public void LoadAllData(){
+		// Loaded tables are kept: a sheet can read again only after UnLoadAllData.
+		if ( _hasLoadAll ) {
+			return;
+		}
 		_FileLevelDesign.Load();
 		_FileLeaderBoard.Load();
 		// Set only after both files return; an exception during loading leaves it false.

@@ -19,6 +19,7 @@ public class DesignAndSaveTests
     {
         Play.Start();
         Assert.True(GameDesign.Instance._hasLoadAll);
+        GameDesign.Instance.LoadAllData(); // a second load keeps the tables
         Assert.Equal(new[] { "Sapa", "Mekong", "HaLong", "HaNoi", "HCM" }, System.Array.ConvertAll(Level._SheetLevel_Speed._propertyDetail, p => p.Map));
         Assert.Equal(4.4f, Level._SheetLevel_Speed._propertyDetail[GameDefineConst.GAME_LEVEL_HALONG].Speed);
         Assert.Equal("Normal", Level._SheetMekong._propertyDetail[1].GameMode);
