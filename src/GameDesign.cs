@@ -245,9 +245,8 @@ this._propertyDetail[k].Comment = new string(this.reader.ReadChars(this.reader.R
 			}
 			public override void UnLoad ()
 			{
-				// Indexes _propertyDetail without a null check, so it expects a Load that produced
-				// at least one row.
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				// _propertyDetail is null before a Load, or after one that found no rows.
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 						_propertyDetail[i].Name = null;
 this._propertyDetail[i].Comment = null;
 
@@ -291,7 +290,7 @@ this._propertyDetail[k].Speed = this.reader.ReadSingle();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].Map = null;
 
 					}
@@ -333,7 +332,7 @@ this._propertyDetail[k].SegHard = this.reader.ReadInt32();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].GameMode = null;
 
 					}
@@ -375,7 +374,7 @@ this._propertyDetail[k].SegHard = this.reader.ReadInt32();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].GameMode = null;
 
 					}
@@ -417,7 +416,7 @@ this._propertyDetail[k].SegHard = this.reader.ReadInt32();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].GameMode = null;
 
 					}
@@ -459,7 +458,7 @@ this._propertyDetail[k].SegHard = this.reader.ReadInt32();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].GameMode = null;
 
 					}
@@ -501,7 +500,7 @@ this._propertyDetail[k].SegHard = this.reader.ReadInt32();
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].GameMode = null;
 
 					}
@@ -572,7 +571,7 @@ this._propertyDetail[k].GG_Leaderboard_ID = new string(this.reader.ReadChars(thi
 			}
 			public override void UnLoad ()
 			{
-				for (int i = 0; i < _propertyDetail.Length; ++i) {
+				for (int i = 0; _propertyDetail != null && i < _propertyDetail.Length; ++i) {
 		_propertyDetail[i].Leaderboard_ID = null;
 _propertyDetail[i].GG_Leaderboard_ID = null;
 
