@@ -104,13 +104,14 @@ public class EnemyController : MonoBehaviour {
 
     void OnCompleted(TrackEntry obj)
     {
-        // After the die animation ends the object is deactivated and destroyed; the looping die
-        // animation set first does not get a chance to play.
+        // After the die animation ends the object is deactivated and destroyed with its shadow;
+        // the looping die animation set first does not get a chance to play.
         if (obj.animation.Name.Equals(ENEMY_ANIM_DIE))
         {
             currentAnimEntry = mainAnim.state.SetAnimation(0, ENEMY_ANIM_DIE, true);
             gameObject.SetActive(false);
             Destroy(gameObject);
+            Destroy(Shadow);
         }
     }
 
