@@ -386,7 +386,7 @@ public class PlayerController : MonoBehaviour
 
             if ((rayhitRight.collider != null) || (rayhitRight1.collider != null) || (rayhitRight2.collider != null) || (rayhitRight3.collider != null) || (rayhitRight4.collider != null))
             {
-                isHitting = false;
+                isHitting = true;
                 // Against a wall the horizontal speed is cleared while airborne, so the hero
                 // slides down the wall instead of pushing through it.
                 if (rayhitBot.distance > 0)
