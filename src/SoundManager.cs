@@ -59,11 +59,13 @@ public class SoundManager : PineGameObject
 
 	public void SetMusicVolumeUp(float vol, float speed)
 	{
+		StopAllCoroutines();
 		StartCoroutine(MusicSetVolumeUp(vol, speed));
 	}
 
 	public void SetMusicVolumeDown(float vol, float speed)
 	{
+		StopAllCoroutines();
 		StartCoroutine(MusicSetVolumeDown(vol, speed));
 	}
 
@@ -78,8 +80,8 @@ public class SoundManager : PineGameObject
 	}
 
 	/// <summary>
-	/// Steps by speed per frame with no deltaTime; up and down coroutines running together fight
-	/// each other.
+	/// Steps by speed per frame with no deltaTime; a new fade stops the one before, so up and down
+	/// never run together.
 	/// </summary>
 	IEnumerator MusicSetVolumeUp(float vol, float speed)
 	{
