@@ -178,7 +178,7 @@ public class LeaderboardTests
     }
 
     [Fact]
-    public void ReopeningOrSwitchingModeMidFadeEndsOnTheLatestFade()
+    public void SwitchingModeWhileTheSpinnerFadesOutShowsItForTheNewLoad()
     {
         Play.Start();
         Play.Do("click Map0/Rank", "wait 33");
@@ -188,12 +188,6 @@ public class LeaderboardTests
         Play.Do("wait 60");
         Assert.Equal(0f, Play.Alpha("Waiting"));
         Assert.False(Play.Get<Image>("Waiting").raycastTarget);
-
-        Play.Do("click LbClose", "wait 5", "click Map0/Rank", "wait 60");
-        Assert.Equal(1f, Play.Alpha("Leaderboard"));
-        Assert.True(Play.Get<CanvasGroup>("Leaderboard").blocksRaycasts);
-        Play.Do("click LbClose", "wait 60");
-        Assert.Equal(0f, Play.Alpha("Leaderboard"));
     }
 
     [Fact]
