@@ -45,7 +45,7 @@ public class CameraController : MonoBehaviour
 		camControl = this;
 		// Orthographic half-height in world units at 100 pixels per unit, scaled so the visible
 		// width always equals DEFINE_SCREEN_WIDTH pixels; e.g. 1334 / 1334 * 750 / 2 / 100 = 3.75.
-		GetComponent<Camera>().orthographicSize = DEFINE_SCREEN_WIDTH / ((float)Screen.width * 1f) * ((float)Screen.height * 1f) / 2f / 100f;
+		GetComponent<Camera>().orthographicSize = DEFINE_SCREEN_WIDTH / Screen.width * Screen.height / 2f / 100f;
 	}
 
 	public void CameraInit()

@@ -93,7 +93,7 @@ public class EffectManager : MonoBehaviour
     public void EffectManagerInit()
     {
         // This copy is a template kept hidden; each pop-up instantiates from it.
-        scoreAdd = (GameObject)Instantiate(scorePlus);
+        scoreAdd = Instantiate(scorePlus);
         scoreAdd.GetComponentInChildren<CanvasGroup>().alpha = 0;
 
         arrEffectScore = new List<Coroutine>(0);
@@ -200,7 +200,7 @@ public class EffectManager : MonoBehaviour
 
         if (type == (int)enumScoreTypeCollect.SCORE_COLLECT_TYPE_TRASH || type == (int)enumScoreTypeCollect.SCORE_COLLECT_TYPE_ENEMY)
         {
-            GameObject gotemp = (GameObject)Instantiate(scoreAdd);
+            GameObject gotemp = Instantiate(scoreAdd);
             StartCoroutine(EffectAddScore(gotemp, score, pos, height));
         }
     }
@@ -220,11 +220,11 @@ public class EffectManager : MonoBehaviour
         scoretext.text = score.ToString();
         go.transform.position = pos;
 
-        float timehold = (float)0.65;
+        float timehold = 0.65f;
 
         CanvasGroup canvas = go.GetComponentInChildren<CanvasGroup>();
         // Alpha starts above 1 so the fade spends part of its time before visibly dimming.
-        canvas.alpha = (float)1.2;
+        canvas.alpha = 1.2f;
 
         int count = 0;
         go.transform.localScale = new Vector3(0.4f, 0.4f, 1f);
@@ -284,7 +284,7 @@ public class EffectManager : MonoBehaviour
             yield return null;
         }
 
-        float timehold = (float)0.5;
+        float timehold = 0.5f;
         LeanTween.scale(go, new Vector3(3.5f, 3.5f, 1f), timehold * 1.6f).setEaseInOutBack();
         CanvasGroup canvas = go.GetComponentInChildren<CanvasGroup>();
         LeanTween.alphaCanvas(canvas, 0.0f, timehold * 1.6f).setEaseInOutBack();
@@ -487,7 +487,7 @@ public class EffectManager : MonoBehaviour
             // Random.Range with ints excludes the upper bound, so this gives -12, -8, -4, 0, 4 or
             // 8 degrees; 0 is replaced by -9 so the panel is always tilted. Rotate adds to the
             // current rotation, so the tilt builds up over repeated results.
-            float rz = UnityEngine.Random.Range(-3, 3) * (float)4.0;
+            float rz = UnityEngine.Random.Range(-3, 3) * 4f;
             if (rz == 0)
             {
                 rz = -9.0f;
@@ -502,17 +502,17 @@ public class EffectManager : MonoBehaviour
         }
 
         // Runs in both modes, so PlayerController.player must already exist when Start calls this.
-        float playerposx = PlayerController.player.transform.position.x / PlayerController.player.GetHomePosX() * (float)100.0;
-        // Integer division truncates to a whole percent before the float cast. Example: x 45.37 of
-        // home 60 gives 75.6166, times 100 is 7561, divided by 100 is 75, so the label shows
+        float playerposx = PlayerController.player.transform.position.x / PlayerController.player.GetHomePosX() * 100f;
+        // Integer division truncates to a whole percent before it becomes a float. Example: x 45.37
+        // of home 60 gives 75.6166, times 100 is 7561, divided by 100 is 75, so the label shows
         // "(75%)".
-        float percentbonus = (float)((int)(playerposx * (float)100.0) / 100);
+        float percentbonus = (int)(playerposx * 100f) / 100;
         bonusPer.text = "(" + percentbonus.ToString() + "%)";
 
         // The bonus is a share of the cached bonus score: with the 75 percent above, the bonus is
         // three quarters of CACHE_SCORE_OF_BONUS. This overwrites whatever AddScore collected
         // under the bonus type.
-        bonusSC = (int)((float)GameDefineConst.CACHE_SCORE_OF_BONUS * percentbonus / (float)100.0);
+        bonusSC = (int)(GameDefineConst.CACHE_SCORE_OF_BONUS * percentbonus / 100f);
 
         if (!awake)
         {
@@ -1084,7 +1084,7 @@ public class EffectManager : MonoBehaviour
         resultButton.anchoredPosition = new Vector2(0f, 0f);
         panelshare.anchoredPosition = new Vector2(450f, panelshare.anchoredPosition.y);
 
-        float rz = UnityEngine.Random.Range(-3, 3) * (float)4.0;
+        float rz = UnityEngine.Random.Range(-3, 3) * 4f;
         if (rz == 0)
         {
             rz = -9.0f;

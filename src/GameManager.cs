@@ -96,8 +96,8 @@ public class GameManager : MonoBehaviour {
         {
             if (EX_Function.instance != null)
             {
-                gameLevel = (int)EX_Function.instance.gameLevel;
-                gameMode = (int)EX_Function.instance.gameMode;
+                gameLevel = EX_Function.instance.gameLevel;
+                gameMode = EX_Function.instance.gameMode;
                 EX_Function.instance.gameOver = false;
             }
             else
@@ -132,7 +132,7 @@ public class GameManager : MonoBehaviour {
         {
             // Each level has three modes stored side by side, so level 2 mode 1 reads index 7.
             // gameMode must stay below 3.
-            int mapId = (int)gameLevel * 3 + (int)gameMode;
+            int mapId = gameLevel * 3 + gameMode;
             newHighScore = SaveDataController.instance.saveDetail.scoreLevelVer1[mapId];
         }
         gameIsOver = false;

@@ -265,7 +265,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	GameObject AsynLoadSegment(GameObject seg, float x, float y){
-		GameObject gObject = Object.Instantiate (seg) as GameObject;
+		GameObject gObject = Object.Instantiate (seg);
 		gObject.transform.position = new Vector3 (x, y, 0);
 		return gObject;
 	}
@@ -275,7 +275,7 @@ public class LevelManager : MonoBehaviour {
 		while (!request.isDone) {
 			yield return null;
 		}
-		GameObject gObject = Object.Instantiate (request.asset as GameObject) as GameObject;
+		GameObject gObject = Object.Instantiate (request.asset as GameObject);
 		gObject.transform.position = new Vector3 (x, y, 0);
 	}
 

@@ -47,19 +47,19 @@ public class MenuScrollController : MonoBehaviour
 
 	void Start()
 	{
-		SunEff = Instantiate(TheSun.GetComponent<ParticleSystem>()) as ParticleSystem;
+		SunEff = Instantiate(TheSun.GetComponent<ParticleSystem>());
 		SunEff.transform.position = new Vector3(0, 0, 0);
 		SunEff.Stop(true);
 		StartCoroutine(EX_Function.instance.StartEffectSun(SunEff));
 
-		LeafEffFront = Instantiate(theLeaf) as GameObject;
-		LeafEffBehind = Instantiate(theLeaf2) as GameObject;
+		LeafEffFront = Instantiate(theLeaf);
+		LeafEffBehind = Instantiate(theLeaf2);
 
 		LeafEffBehind.transform.position = new Vector3(-(Screen.width * 0.05f)/100, LeafEffBehind.transform.position.y, LeafEffBehind.transform.position.z);
 		LeafEffFront.transform.position = new Vector3(-(Screen.width * 0.05f)/100, LeafEffFront.transform.position.y, LeafEffFront.transform.position.z);
 
-		LeafEffFront1 = Instantiate(theLeaf) as GameObject;
-		LeafEffBehind1 = Instantiate(theLeaf2) as GameObject;
+		LeafEffFront1 = Instantiate(theLeaf);
+		LeafEffBehind1 = Instantiate(theLeaf2);
 		LeafEffBehind1.transform.position = new Vector3(Screen.width * 0.5f / 100, LeafEffBehind1.transform.position.y, LeafEffBehind1.transform.position.z);
 		LeafEffFront1.transform.position = new Vector3(Screen.width * 0.5f / 100, LeafEffFront1.transform.position.y, LeafEffFront1.transform.position.z);
 

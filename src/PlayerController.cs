@@ -150,13 +150,13 @@ public class PlayerController : MonoBehaviour
         // burst.
         for (int i = 0; i < 5; i++)
         {
-            ParticleSystem tmp = ((GameObject)Instantiate(fireSmoke)).GetComponentInChildren<ParticleSystem>();
+            ParticleSystem tmp = Instantiate(fireSmoke).GetComponentInChildren<ParticleSystem>();
             fireSmokeCurrent.Add(tmp);
         }
 
-        legSmokebk = (ParticleSystem)Instantiate(legSmoke);
+        legSmokebk = Instantiate(legSmoke);
         legSmokebk.transform.SetParent(transform);
-        legsmokebk1 = (ParticleSystem)Instantiate(legSmoke);
+        legsmokebk1 = Instantiate(legSmoke);
         legsmokebk1.transform.SetParent(transform);
         
 

@@ -129,7 +129,7 @@ namespace Pine.Unity
 						// The raw value, as formattedValue may hold spaces, other separators or
 						// a time format.
 						long long_score = player.value;
-						EX_Function.instance.AddUserRecord(player.userID, "Me", long_score, (int)player.rank, true);
+						EX_Function.instance.AddUserRecord(player.userID, "Me", long_score, player.rank, true);
 
 						str = "Leaderboard:\n";
 						int i = 0;
@@ -150,7 +150,7 @@ namespace Pine.Unity
 
 									long long_score2 = score.value;
 
-									EX_Function.instance.AddUserRecord(score.userID, "Player", long_score2, (int)score.rank, false);
+									EX_Function.instance.AddUserRecord(score.userID, "Player", long_score2, score.rank, false);
 								}
 							}
 						}
