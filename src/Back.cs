@@ -7,14 +7,12 @@ class Back : Ease {
     public static double EaseIn(double t, double b, double c, double d) {
         // This overshoot gives about a 10 percent pull-back.
         double s = 1.70158;
-        double postFix = c * (t /= d) * t * ((s + 1) * t - s) + b;
-        return postFix;
+        return c * (t /= d) * t * ((s + 1) * t - s) + b;
     }
 
     public static double EaseOut(double t, double b, double c, double d) {
 		double s = 1.70158;
-        double postFix = c * ((t = t / d - 1) * t * ((s + 1) * t + s) + 1) + b;
-        return postFix;
+        return c * ((t = t / d - 1) * t * ((s + 1) * t + s) + 1) + b;
     }
 		
     public static double EaseInOut(double t, double b, double c, double d) {
@@ -23,24 +21,20 @@ class Back : Ease {
 		{
 			// Overshoot is scaled by 1.525 for the half-length curve; s is local, so repeat calls
 			// are not affected.
-			double getValue = c / 2 * (t * t * (((s *= (1.525)) + 1) * t - s)) + b;
-			return getValue;
+			return c / 2 * (t * t * (((s *= (1.525)) + 1) * t - s)) + b;
 		}
 		else
 		{
-			double getValue = c / 2 * ((t -= 2) * t * (((s *= (1.525)) + 1) * t + s) + 2) + b;
-			return getValue;
+			return c / 2 * ((t -= 2) * t * (((s *= (1.525)) + 1) * t + s) + 2) + b;
 		}
     }
 
     public static double EaseIn(double t, double b, double c, double d, double s) {
-        double postFix = c * (t /= d) * t * ((s + 1) * t - s) + b;
-        return postFix;
+        return c * (t /= d) * t * ((s + 1) * t - s) + b;
     }
 
     public static double EaseOut(double t, double b, double c, double d, double s) {
-        double postFix = c * ((t = t / d - 1) * t * ((s + 1) * t + s) + 1) + b;
-        return postFix;
+        return c * ((t = t / d - 1) * t * ((s + 1) * t + s) + 1) + b;
     }
 
     public static double EaseInOut(double t, double b, double c, double d, double s) {

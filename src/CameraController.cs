@@ -63,13 +63,10 @@ public class CameraController : MonoBehaviour
 		if (PlayerController.player.GetGameStatus() == 0 && PlayerController.player.HasCameraScroll())
 		{
 			float speed = PlayerController.player.GetSpeed();
-			float targetX = 0f;
 			// Camera advances at 0.915 of the runner's speed, so the gap drifts unless
 			// CameraUpdate changes the run speed.
-			targetX = base.transform.position.x + speed * Time.deltaTime * 0.915f;
-			Vector3 targetPosition = base.transform.position;
-			targetPosition.x = targetX;
-			base.transform.position = new Vector3(Mathf.Lerp(base.transform.position.x, targetPosition.x, Time.deltaTime * 91.5f), Mathf.Clamp(target.position.y * 0.8f + 0.25f, yMin, yMax), base.transform.position.z);
+			float targetX = base.transform.position.x + speed * Time.deltaTime * 0.915f;
+			base.transform.position = new Vector3(Mathf.Lerp(base.transform.position.x, targetX, Time.deltaTime * 91.5f), Mathf.Clamp(target.position.y * 0.8f + 0.25f, yMin, yMax), base.transform.position.z);
 		}
 		else
 		{

@@ -252,7 +252,6 @@ public class EffectManager : MonoBehaviour
         numLiveCurrent -= 1;
         if (numLiveCurrent > 0)
         {
-            Vector3 posDetroy = transform.position;
             // The hurt state is skipped when the character is in state 2.
             if (PlayerController.player.GetcharState() != 2)
                 PlayerController.player.SetState((int)PlayerController.enumCharState.CHARACTER_STATE_STUN);
@@ -523,8 +522,7 @@ public class EffectManager : MonoBehaviour
     Sprite GetRandomImg()
     {
         int id = UnityEngine.Random.Range(0, imgShareArray.Length);
-        Sprite img = imgShareArray[id];
-        return img;
+        return imgShareArray[id];
     }
 
     IEnumerator AddFireParticle1()

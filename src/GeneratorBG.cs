@@ -229,8 +229,7 @@ public class GeneratorBG : MonoBehaviour {
         int gameLv = GameManager.gameManage.gameLevel;
         GameObject layer = Instantiate(availableLayerNear[gameLv]);
 
-        float layerCenterX = layerEndX;
-        layer.transform.position = new Vector3(layerCenterX, -2.85f, 2f);
+        layer.transform.position = new Vector3(layerEndX, -2.85f, 2f);
         currentLayerNear.Add(layer);
     }
 
@@ -292,8 +291,7 @@ public class GeneratorBG : MonoBehaviour {
         int gameLv = GameManager.gameManage.gameLevel;
         GameObject layer = Instantiate(availableLayerMiddle[gameLv]);
 
-        float layerCenterX = layerEndX;
-        layer.transform.position = new Vector3(layerCenterX, 0f, 5f);
+        layer.transform.position = new Vector3(layerEndX, 0f, 5f);
         currentLayerMiddle.Add(layer);
     }
     private void AddLayerMidRequired()
@@ -342,8 +340,7 @@ public class GeneratorBG : MonoBehaviour {
         int gameLv = GameManager.gameManage.gameLevel;
         GameObject layer = Instantiate(availableLayerFar[gameLv]);
 
-        float layerCenterX = layerEndX;
-        layer.transform.position = new Vector3(layerCenterX, -2.4f, 8f);
+        layer.transform.position = new Vector3(layerEndX, -2.4f, 8f);
         currentLayerFar.Add(layer);
     }
     private void AddLayerFarRequired()
@@ -392,9 +389,7 @@ public class GeneratorBG : MonoBehaviour {
         int gameLv = GameManager.gameManage.gameLevel;
         GameObject layer = Instantiate(availableLayerSoFar[gameLv]);
 
-        float layerCenterX = layerEndX;
-        float posz = 10.0f;
-        layer.transform.position = new Vector3(layerCenterX, 0, posz);
+        layer.transform.position = new Vector3(layerEndX, 0, 10.0f);
         currentLayerSoFar.Add(layer);
     }
     private void AddLayerSoFarRequired()

@@ -203,12 +203,10 @@ public class MenuScrollController : MonoBehaviour
 
 	void LerpToButton(float pos)
 	{
-		float lerpMove = (Time.deltaTime * speedScroll < 0.1f) ? 0.1f : Time.deltaTime * speedScroll;
 		// Moves a fifteenth of the remaining gap each frame, so the approach slows near the target
 		// and is frame-rate dependent.
 		float newPos = Mathf.MoveTowards(panel.anchoredPosition.x, pos, Mathf.Abs(panel.anchoredPosition.x - pos) / 15);
-		Vector2 newPosition = new Vector2(newPos, panel.anchoredPosition.y);
-		panel.anchoredPosition = newPosition;
+		panel.anchoredPosition = new Vector2(newPos, panel.anchoredPosition.y);
 	}
 
 	/// <summary>

@@ -150,8 +150,7 @@ public class PlayerController : MonoBehaviour
         // burst.
         for (int i = 0; i < 5; i++)
         {
-            ParticleSystem tmp = Instantiate(fireSmoke).GetComponentInChildren<ParticleSystem>();
-            fireSmokeCurrent.Add(tmp);
+            fireSmokeCurrent.Add(Instantiate(fireSmoke).GetComponentInChildren<ParticleSystem>());
         }
 
         legSmokebk = Instantiate(legSmoke);
@@ -372,8 +371,7 @@ public class PlayerController : MonoBehaviour
                 {
                     scaleShadow = 1f;
                 }
-                float heightShadow = 0;
-                charShadow.transform.position = new Vector3(transform.position.x, transform.position.y - rayhitBot.distance + heightShadow, transform.position.z + 0.02f);
+                charShadow.transform.position = new Vector3(transform.position.x, transform.position.y - rayhitBot.distance, transform.position.z + 0.02f);
             }
             else
             {
@@ -391,8 +389,7 @@ public class PlayerController : MonoBehaviour
                 // slides down the wall instead of pushing through it.
                 if (rayhitBot.distance > 0)
                 {
-                    var vel = new Vector2(0, Character.velocity.y);
-                    Character.velocity = vel;
+                    Character.velocity = new Vector2(0, Character.velocity.y);
                 }
             }
             else
@@ -422,7 +419,7 @@ public class PlayerController : MonoBehaviour
                     RunSpeed = RunSpeedOld;
                 }
 
-                var vel2 = Character.velocity; ;
+                var vel2 = Character.velocity;
                 if (isGrounded)
                 {
                     // The speed scale applies only on the ground; in the air the raw speed is

@@ -128,8 +128,7 @@ namespace Pine.Unity
 
 						// The raw value, as formattedValue may hold spaces, other separators or
 						// a time format.
-						long long_score = player.value;
-						EX_Function.instance.AddUserRecord(player.userID, "Me", long_score, player.rank, true);
+						EX_Function.instance.AddUserRecord(player.userID, "Me", player.value, player.rank, true);
 
 						str = "Leaderboard:\n";
 						int i = 0;
@@ -148,9 +147,7 @@ namespace Pine.Unity
 								{
 									i++;
 
-									long long_score2 = score.value;
-
-									EX_Function.instance.AddUserRecord(score.userID, "Player", long_score2, score.rank, false);
+									EX_Function.instance.AddUserRecord(score.userID, "Player", score.value, score.rank, false);
 								}
 							}
 						}
