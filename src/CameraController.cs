@@ -60,7 +60,7 @@ public class CameraController : MonoBehaviour
 
 	public void CameraFixedUpdate()
 	{
-		if (PlayerController.player.GetGameStatus() == 0 && PlayerController.player.HasCameraScroll())
+		if (PlayerController.player.GetGameStatus() == (int)PlayerController.enumgameState.GAME_STATE_NORMAL && PlayerController.player.HasCameraScroll())
 		{
 			float speed = PlayerController.player.GetSpeed();
 			// Camera advances at 0.915 of the runner's speed, so the gap drifts unless
@@ -76,7 +76,7 @@ public class CameraController : MonoBehaviour
 
 	public void CameraUpdate()
 	{
-		if (PlayerController.player.GetGameStatus() != 0 || !PlayerController.player.HasCameraScroll())
+		if (PlayerController.player.GetGameStatus() != (int)PlayerController.enumgameState.GAME_STATE_NORMAL || !PlayerController.player.HasCameraScroll())
 		{
 			return;
 		}
@@ -125,12 +125,11 @@ public class CameraController : MonoBehaviour
 			{
 				speedScale *= 1.05f;
 			}
-			// A drift of 3.5 or more ends the run by setting game state 1 and starting effect type
-			// 2.
+			// A drift of 3.5 or more ends the run: the game pauses and the lose effect starts.
 			if (offsetDelta >= 3.5f)
 			{
-				PlayerController.player.SetGameState(1);
-				EffectManager.effectManage.SetEffectType(2);
+				PlayerController.player.SetGameState((int)PlayerController.enumgameState.GAME_STATE_PAUSE);
+				EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_YOU_LOSE);
 			}
 		}
 		// Whatever happened above, the scale always stays within 0.9 to 1.8.

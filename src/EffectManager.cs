@@ -252,8 +252,8 @@ public class EffectManager : MonoBehaviour
         numLiveCurrent -= 1;
         if (numLiveCurrent > 0)
         {
-            // The hurt state is skipped when the character is in state 2.
-            if (PlayerController.player.GetcharState() != 2)
+            // The hurt state is skipped when the character is already stunned.
+            if (PlayerController.player.GetcharState() != (int)PlayerController.enumCharState.CHARACTER_STATE_STUN)
                 PlayerController.player.SetState((int)PlayerController.enumCharState.CHARACTER_STATE_STUN);
             StartCoroutine(EffectRemoveLive(livesCur[numLiveCurrent]));
 

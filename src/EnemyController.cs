@@ -48,10 +48,10 @@ public class EnemyController : MonoBehaviour {
 
     void Start()
     {
-        // Starts at -1 so that SetState(0) below is not skipped by the same-state check.
+        // Starts at -1 so that the idle SetState below is not skipped by the same-state check.
         enemyState = -1;
         mainAnim = GetComponentInChildren<SkeletonAnimation>();
-        SetState(0);
+        SetState((int)EnemyState.ENEMY_STATE_IDLE);
         mainAnim.state.Complete += OnCompleted;
 
         // The shadow is a separate scene object, not a child, so it has to be repositioned every
@@ -94,8 +94,8 @@ public class EnemyController : MonoBehaviour {
             float distx = Mathf.Abs(transform.position.x - CameraController.camControl.transform.position.x);
             // Screen.width * 1.1 / 100 treats 100 pixels as one world unit; on a 1920 pixel screen
             // an enemy starts running within 21.12 units of the camera, and only while the
-            // player's game status is 0.
-            if (distx <= Screen.width*1.1f/100 && speed!=0 && PlayerController.player.GetGameStatus()==0)
+            // game runs normally.
+            if (distx <= Screen.width*1.1f/100 && speed!=0 && PlayerController.player.GetGameStatus()==(int)PlayerController.enumgameState.GAME_STATE_NORMAL)
             {
                 SetState((int) EnemyState.ENEMY_STATE_RUN);
             }

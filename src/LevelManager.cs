@@ -68,13 +68,13 @@ public class LevelManager : MonoBehaviour {
 		// Sheet values are scaled by 100. For example, a sheet value of 0.5 becomes 50 points.
 		float mulitple = 100;
 
-		if (gamemode == 2) {
+		if (gamemode == (int)GameDefineConst.enumGameMode.GAME_MODE_HARD) {
 			GameDefineConst.CACHE_SCORE_PER_SEC = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_PER_SECOND].Value_Hard * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_TRASH = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_TRASH].Value_Hard * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_MONSTER = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_MONSTER].Value_Hard * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_HEART = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_HEART].Value_Hard * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_BONUS = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_BONUS].Value_Hard * mulitple;
-		} else if (gamemode == 1) {
+		} else if (gamemode == (int)GameDefineConst.enumGameMode.GAME_MODE_MEDIUM) {
 			GameDefineConst.CACHE_SCORE_PER_SEC = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_PER_SECOND].Value_Normal * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_TRASH = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_TRASH].Value_Normal * mulitple;
 			GameDefineConst.CACHE_SCORE_OF_MONSTER = GameDesign.Instance._FileLevelDesign._SheetGeneral._propertyDetail[GameDefineConst.DEFINE_SCORE_OF_MONSTER].Value_Normal * mulitple;
@@ -151,12 +151,12 @@ public class LevelManager : MonoBehaviour {
 				// With the cheat on, every odd slot loads the same indexed segment, clamped to
 				// count-1. The clamped value is written back into the cheat setting.
 				if (EX_Function.instance._enable_cheat) {
-					if (gamemode == 0) {
+					if (gamemode == (int)GameDefineConst.enumGameMode.GAME_MODE_EASY) {
 						if (EX_Function.instance._cheat_level >= NumSegmentEasy - 1) {
 							EX_Function.instance._cheat_level = NumSegmentEasy - 1;
 						}
 						seg = Resources.Load<GameObject> ("SegmentManage/" + levelName + "/" + levelName + "_Easy_" + EX_Function.instance._cheat_level.ToString ());
-					} else if (gamemode == 1) {
+					} else if (gamemode == (int)GameDefineConst.enumGameMode.GAME_MODE_MEDIUM) {
 						if (EX_Function.instance._cheat_level >= NumSegmentMedium - 1) {
 							EX_Function.instance._cheat_level = NumSegmentMedium - 1;
 						}

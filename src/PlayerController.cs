@@ -133,9 +133,8 @@ public class PlayerController : MonoBehaviour
         // an index past the sheet throws here.
         RunSpeedStart = GameDesign.Instance._FileLevelDesign._SheetLevel_Speed._propertyDetail[GameManager.gameManage.gameLevel].Speed;
         RunSpeed = RunSpeedStart;
-        // Status 1 is GAME_STATE_PAUSE, so the hero stays still until something calls SetGameState
-        // with GAME_STATE_NORMAL.
-        gameStatus = 1;
+        // The hero stays still until something calls SetGameState with GAME_STATE_NORMAL.
+        gameStatus = (int)enumgameState.GAME_STATE_PAUSE;
         countHoldFrame = 0;
         RunSpeedScale = 1;
         mainAnim = GetComponentInChildren<SkeletonAnimation>();
@@ -273,7 +272,7 @@ public class PlayerController : MonoBehaviour
             if (secondCount >= time_score)
             {
                 secondCount -= time_score;
-                EffectManager.effectManage.AddScore(1, 0, new Vector3(0f, 0f, 0), 0f);
+                EffectManager.effectManage.AddScore(1, (int)EffectManager.enumScoreTypeCollect.SCORE_COLLECT_TYPE_NORMAL, new Vector3(0f, 0f, 0), 0f);
                 RunSpeedOld += 0.01f;
             }
 
@@ -523,9 +522,8 @@ public class PlayerController : MonoBehaviour
                         if (contactpoints.point.y > (enemy.transform.position.y + enemy.transform.GetComponent<CapsuleCollider2D>().size.y * 0.5f))
                         {
 
-                            // An enemy in state 1 gives no bounce or score but is still set to
-                            // die.
-                            if (enemy.enemyState != 1)
+                            // An enemy already dying gives no bounce or score.
+                            if (enemy.enemyState != (int)EnemyController.EnemyState.ENEMY_STATE_DIE)
                             {
                                 isFalst = true;
                                 // A stomp resets JumpCount to 1 so one double jump is still
@@ -542,7 +540,7 @@ public class PlayerController : MonoBehaviour
                                 SetAnimKillEnemy();
                                 SoundManager.soundManager.PlaySound(GameDefineConst.SFX_KILL_MONSTER, 0.7f);
                                 Vector3 posSpawnScore = new Vector3(collision.collider.transform.position.x, contactpoints.point.y - 0.5f, -1);
-                                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_MONSTER, 2, posSpawnScore, 2);
+                                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_MONSTER, (int)EffectManager.enumScoreTypeCollect.SCORE_COLLECT_TYPE_ENEMY, posSpawnScore, 2);
                             }
                             enemy.SetState((int)EnemyController.EnemyState.ENEMY_STATE_DIE);
 

@@ -50,7 +50,7 @@ public class ThrowSimulation : MonoBehaviour
             {
 
                 float DestSCR = Projectile.transform.position.y;
-                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_TRASH, 1, Projectile.transform.position, 2);
+                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_TRASH, (int)EffectManager.enumScoreTypeCollect.SCORE_COLLECT_TYPE_TRASH, Projectile.transform.position, 2);
                 // Calculate distance to target
                 float DestCVP = -(Screen.height/100F);
                 // Fall time grows with the distance to drop: falling 20 units gives 2 seconds, and
@@ -117,7 +117,7 @@ public class ThrowSimulation : MonoBehaviour
                     yield return null; // wait for next frame
                 }
 
-                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_TRASH, 1, Projectile.transform.position- Vector3.up*0.5F, 2);
+                EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_TRASH, (int)EffectManager.enumScoreTypeCollect.SCORE_COLLECT_TYPE_TRASH, Projectile.transform.position- Vector3.up*0.5F, 2);
                 Destroy(this.transform.gameObject);
             }
     }

@@ -170,7 +170,7 @@ public class TutorialController : MonoBehaviour
                     _panel_1.SetActive(false);
                     _panel_2.SetActive(false);
                     _fill_dark_image.gameObject.SetActive(false);
-                    EffectManager.effectManage.SetEffectType(1);
+                    EffectManager.effectManage.SetEffectType((int)EffectManager.enumEffectType.EFFECT_TYPE_START);
                     EX_Function.instance._need_show_tutorial = false;
                     // Hides the whole tutorial object, so its Update stops running.
                     gameObject.SetActive(false);
