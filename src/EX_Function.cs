@@ -64,19 +64,18 @@ public class EX_Function : PineGameObject
     #region StartEffectSun
     public IEnumerator StartEffectSun(ParticleSystem SunEff)
     {
-        int number_of_stun = UnityEngine.Random.Range(3, 10);
-        while (number_of_stun > 0)
+        int number_of_sun = UnityEngine.Random.Range(3, 10);
+        while (number_of_sun > 0)
         {
             // The pause between plays is 15 to 24 whole seconds, since the int Range excludes 25.
-            // Despite the name, it is used as seconds.
-            float delay_frame = UnityEngine.Random.Range(15, 25);
+            float delay_time = UnityEngine.Random.Range(15, 25);
             SunEff.Play(true);
             // Waits for emission plus the longest particle life so the last particles finish
             // before stopping.
             yield return new WaitForSeconds(SunEff.main.duration + SunEff.main.startLifetime.constantMax);
             SunEff.Stop(true);
-            number_of_stun -= 1;
-            yield return new WaitForSeconds(delay_frame);
+            number_of_sun -= 1;
+            yield return new WaitForSeconds(delay_time);
         }
         yield return null;
     }

@@ -192,17 +192,17 @@ public class IntroStoryController : MonoBehaviour, IPointerDownHandler {
 	/// on the target scale.
 	/// </summary>
 	public bool ScalingBlock() {
-		float value_z = 0;
+		float eased_value = 0;
 		if(_panel_scaling_current_duration <= _panel_scaling_duration) {
 			_panel_scaling_current_duration += Time.deltaTime;
-			value_z = (float)Quart.EaseInOut(_panel_scaling_current_duration > _panel_scaling_duration 
+			eased_value = (float)Quart.EaseInOut(_panel_scaling_current_duration > _panel_scaling_duration 
 									  ? _panel_scaling_duration 
 									  : _panel_scaling_current_duration, 
 									  0, _panel_scale_offset, 
 									  _panel_scaling_duration);
-			_current_block.localScale = new Vector3(_panel_start_scale_value + value_z, 
-													_panel_start_scale_value + value_z, 
-													_panel_start_scale_value + value_z);
+			_current_block.localScale = new Vector3(_panel_start_scale_value + eased_value, 
+													_panel_start_scale_value + eased_value, 
+													_panel_start_scale_value + eased_value);
 			return false;
 
 		}
@@ -214,15 +214,15 @@ public class IntroStoryController : MonoBehaviour, IPointerDownHandler {
 	/// The y value is kept.
 	/// </summary>
 	public bool MovePage() {
-		float value_z = 0;
+		float eased_value = 0;
 		if(_panel_moving_current_duration <= _panel_moving_duration) {
 			_panel_moving_current_duration += Time.deltaTime;
-			value_z = (float)Quart.EaseInOut(_panel_moving_current_duration > _panel_moving_duration 
+			eased_value = (float)Quart.EaseInOut(_panel_moving_current_duration > _panel_moving_duration 
 									  ? _panel_moving_duration
 									  : _panel_moving_current_duration, 
 									  0, _panel_moving_offset_x, 
 									  _panel_moving_duration);
-			_current_page.anchoredPosition = new Vector2(_panel_start_position_x + value_z, _current_page.anchoredPosition.y);
+			_current_page.anchoredPosition = new Vector2(_panel_start_position_x + eased_value, _current_page.anchoredPosition.y);
 			return false;
 		}
 		return true;
@@ -233,16 +233,16 @@ public class IntroStoryController : MonoBehaviour, IPointerDownHandler {
 	/// alpha goes from 0 to 1.
 	/// </summary>
 	public bool FillDarkPanel() {
-		float value_z = 0;
+		float eased_value = 0;
 		if(_fill_dark_current_duration <= _fill_dark_duration) {
 			_fill_dark_current_duration += Time.deltaTime;
-			value_z = (float)Quart.EaseInOut(_fill_dark_current_duration > _fill_dark_duration 
+			eased_value = (float)Quart.EaseInOut(_fill_dark_current_duration > _fill_dark_duration 
 									  ? _fill_dark_duration 
 									  : _fill_dark_current_duration, 0, _fill_dark_offset, 
 									  _fill_dark_duration);
 			_fill_dark_image.color = new Color(_fill_dark_image.color.r, 
 											   _fill_dark_image.color.g, 
-											   _fill_dark_image.color.b, value_z / 255);
+											   _fill_dark_image.color.b, eased_value / 255);
 			return false;
 		}
 		return true;

@@ -135,7 +135,7 @@ public class LevelManager : MonoBehaviour {
 		// (3)*2+1 = 7 slots.
 		int num_seg_total = (num_easy + num_normal + num_hard) * 2 + 1;
 		int countadd = 0;
-		float posx = 0, posy = 0, first = 0, last = 0, add = 0, list = 0, temp = 0;
+		float posx = 0, posy = 0, first = 0, last = 0, add = 0, lastWidth = 0, numTypeExp = 0;
 		bool isadd = false;
 		for (countadd = 0; countadd < num_seg_total; countadd++) {
 			first = 0;
@@ -203,10 +203,10 @@ public class LevelManager : MonoBehaviour {
 				// A path that fails to load is only logged and takes no space, so the next segment
 				// starts at the same x.
 				if (seg != null) {
-					GameObject testSeg = AsynLoadSegment (seg, posx, posy);
-					currentSeg.Add (testSeg);
+					GameObject placedSeg = LoadSegment (seg, posx, posy);
+					currentSeg.Add (placedSeg);
 				
-					temp = 0;
+					numTypeExp = 0;
 					for (int child = 0; child < seg.transform.childCount; child++) {
 						Transform childTrans = seg.transform.GetChild (child);
 						ObjectController objScript = childTrans.GetComponent<ObjectController> ();
@@ -218,16 +218,16 @@ public class LevelManager : MonoBehaviour {
 						}
 						if (objScript != null && objScript.isEnd == true) {
 							last = childTrans.position.x + childTrans.GetComponentInChildren<Renderer> ().bounds.size.x / 2 + (0.1f); 
-							temp = objScript.numTypeExp;
+							numTypeExp = objScript.numTypeExp;
 						}
 					}
 
 					// numTypeExp on the end marker adds 1.2 units of gap per unit. For example,
 					// first=-5, last=5 and numTypeExp=2 give a width of 12.4.
-					add = last - first + temp * 1.2f;
-					list = add;	
+					add = last - first + numTypeExp * 1.2f;
+					lastWidth = add;	
 					posx = posx + add;
-					TrashController[] recyleScript = testSeg.GetComponentsInChildren<TrashController> ();
+					TrashController[] recyleScript = placedSeg.GetComponentsInChildren<TrashController> ();
 					for (int i = 0; i < recyleScript.Length; i++) {
 						if (recyleScript [i].tag.Equals ("Recycle")) {
 							currentRecycle.Add (recyleScript [i].gameObject);
@@ -247,8 +247,8 @@ public class LevelManager : MonoBehaviour {
 			}
 		}
 		// Home x is the midpoint of the last segment placed, plus 5. For example, posx=100 and
-		// list=20 give 95.
-		PlayerController.player.SetHomePosX (posx - list / 2 + 5);
+		// lastWidth=20 give 95.
+		PlayerController.player.SetHomePosX (posx - lastWidth / 2 + 5);
 
 	}
 
@@ -264,7 +264,7 @@ public class LevelManager : MonoBehaviour {
 		}
 	}
 
-	GameObject AsynLoadSegment(GameObject seg, float x, float y){
+	GameObject LoadSegment(GameObject seg, float x, float y){
 		GameObject gObject = Object.Instantiate (seg);
 		gObject.transform.position = new Vector3 (x, y, 0);
 		return gObject;

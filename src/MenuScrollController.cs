@@ -21,7 +21,7 @@ public class MenuScrollController : MonoBehaviour
 
 	float[] distance;
 	bool isDragging, isSnap;
-	int btDistancebt, minBtDistance;
+	int mapSpacing, nearestMap;
 	CanvasGroup[] cvButtonPlay;
 
 	int[] mapModeCur;
@@ -80,7 +80,7 @@ public class MenuScrollController : MonoBehaviour
 
 		// Map spacing comes from the first two maps' anchored x, so the carousel needs at least
 		// two maps, evenly spaced, or snapping and scaling go wrong.
-		btDistancebt = (int)Mathf.Abs(map[1].GetComponent<RectTransform>().anchoredPosition.x - map[0].GetComponent<RectTransform>().anchoredPosition.x);
+		mapSpacing = (int)Mathf.Abs(map[1].GetComponent<RectTransform>().anchoredPosition.x - map[0].GetComponent<RectTransform>().anchoredPosition.x);
 
 		for (int x = 0; x < map.Length; x++) {
 
@@ -138,26 +138,26 @@ public class MenuScrollController : MonoBehaviour
 			distance [i] = Mathf.Abs(posCompare.transform.position.x - map [i].transform.position.x);
 
 			// Distance in units of map spacing: 0 at the centre marker, 1 one map away.
-			float btScaleOut = distance [i] / btDistancebt;
+			float spacings = distance [i] / mapSpacing;
 			// Scale shrinks linearly to 0.8 at one spacing and stays there; for example half a
 			// spacing gives 0.9.
-			float srScla = btScaleOut * 0.2f;
-			if (srScla > 0.2f) {
-				srScla = 0.2f;
+			float scaleLoss = spacings * 0.2f;
+			if (scaleLoss > 0.2f) {
+				scaleLoss = 0.2f;
 			}
-			map [i].transform.localScale = Vector3.one * (1f - srScla);
+			map [i].transform.localScale = Vector3.one * (1f - scaleLoss);
 
 			// Play button is fully shown at the centre and fades out by 0.4 of a spacing (1 - 0.4
 			// * 2.5 = 0).
-			float btCheckIn = 1 - (btScaleOut * 2.5f);
-			if (btCheckIn < 0f) {
-				btCheckIn = 0f;
+			float playAlpha = 1 - (spacings * 2.5f);
+			if (playAlpha < 0f) {
+				playAlpha = 0f;
 			}
-			cvButtonPlay [i].alpha = btCheckIn;
+			cvButtonPlay [i].alpha = playAlpha;
 
 			Color cl = bgLoactionMask [i].color;
 			// The mask darkens with distance; alpha above 1 is left to the Color clamp.
-			cl.a = btScaleOut * 1f;
+			cl.a = spacings;
 			if (cl.a < 0f) {
 				cl.a = 0f;
 			}
@@ -170,7 +170,7 @@ public class MenuScrollController : MonoBehaviour
 		// exact tie the last index wins.
 		for (int i = 0; i < distance.Length; i++) {
 			if (distance [i] == minButtonDistance) {
-				minBtDistance = i;
+				nearestMap = i;
 				panelLock [i].raycastTarget = false;
 			} else {
 				panelLock [i].raycastTarget = true;
@@ -180,13 +180,13 @@ public class MenuScrollController : MonoBehaviour
 
 		if (isSnap) {
 			// Map i sits at panel x = -i * spacing, so this target centres it.
-			LerpToButton(minBtDistance * -btDistancebt);
+			LerpToButton(nearestMap * -mapSpacing);
 		}
 
 		// Snapping resumes once the fling slows below a third of a spacing per second, or at
 		// either end, but never while a finger is down.
-		if (Mathf.Abs(menuScroll.velocity.x) < btDistancebt / 3 ||
-		     minBtDistance <= 0 || minBtDistance >= distance.Length - 1) {
+		if (Mathf.Abs(menuScroll.velocity.x) < mapSpacing / 3 ||
+		     nearestMap <= 0 || nearestMap >= distance.Length - 1) {
 			if (!isDragging) {
 				isSnap = true;
 			}
@@ -267,9 +267,9 @@ public class MenuScrollController : MonoBehaviour
 	/// Uses the map nearest the centre and that map's chosen mode.
 	/// </summary>
 	public void StartGame() {
-		if (minBtDistance >= 0) {
-			EX_Function.instance.gameLevel = minBtDistance;
-			EX_Function.instance.gameMode = mapModeCur [minBtDistance];
+		if (nearestMap >= 0) {
+			EX_Function.instance.gameLevel = nearestMap;
+			EX_Function.instance.gameMode = mapModeCur [nearestMap];
 
 
 			LogPlayEvent();

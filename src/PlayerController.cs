@@ -488,20 +488,20 @@ public class PlayerController : MonoBehaviour
             }
             else if (collision.collider.tag.Equals("obstacle"))
             {
-                EnemyController decoratdes = collision.collider.gameObject.GetComponent<EnemyController>();
+                EnemyController obstacle = collision.collider.gameObject.GetComponent<EnemyController>();
     
                 if (timeUndyingActive > 0)
                 {
-                    decoratdes.GetComponent<Rigidbody2D>().gravityScale = 0;
-                    decoratdes.GetComponent<CapsuleCollider2D>().enabled = false;
-                    decoratdes.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
+                    obstacle.GetComponent<Rigidbody2D>().gravityScale = 0;
+                    obstacle.GetComponent<CapsuleCollider2D>().enabled = false;
+                    obstacle.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
                 }
                 else if (EffectManager.effectManage.RemoveLive())
                 {
                     SoundManager.soundManager.PlaySound(GameDefineConst.SFX_HIT_MONSTER, 0.7f);
-                    decoratdes.GetComponent<Rigidbody2D>().gravityScale = 0;
-                    decoratdes.GetComponent<CapsuleCollider2D>().enabled = false;
-                    decoratdes.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
+                    obstacle.GetComponent<Rigidbody2D>().gravityScale = 0;
+                    obstacle.GetComponent<CapsuleCollider2D>().enabled = false;
+                    obstacle.transform.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
                 }
                 else
                 {
@@ -512,7 +512,7 @@ public class PlayerController : MonoBehaviour
             else if (collision.collider.tag.Equals("Enemy"))
             {
                 EnemyController enemy = collision.collider.gameObject.GetComponent<EnemyController>();
-                bool isFalst = false;
+                bool isSafe = false;
                 foreach (ContactPoint2D contactpoints in collision.contacts)
                 {
                     // A contact counts as a stomp only when it is near the hero's feet and above
@@ -525,7 +525,7 @@ public class PlayerController : MonoBehaviour
                             // An enemy already dying gives no bounce or score.
                             if (enemy.enemyState != (int)EnemyController.EnemyState.ENEMY_STATE_DIE)
                             {
-                                isFalst = true;
+                                isSafe = true;
                                 // A stomp resets JumpCount to 1 so one double jump is still
                                 // allowed after bouncing.
                                 JumpCount = 1;
@@ -564,13 +564,13 @@ public class PlayerController : MonoBehaviour
                     {
                         if (contactpoints.point.x < transform.position.x)
                         {
-                            isFalst = true;
+                            isSafe = true;
                         }
                     }
                 }
                 // Without a stomp or a spare the hit costs a life; invulnerability only disables
                 // the enemy and costs nothing.
-                if (!isFalst)
+                if (!isSafe)
                 {
                     if (timeUndyingActive > 0)
                     {

@@ -49,17 +49,17 @@ public class ThrowSimulation : MonoBehaviour
             if (isSwing == true)
             {
 
-                float DestSCR = Projectile.transform.position.y;
+                float startY = Projectile.transform.position.y;
                 EffectManager.effectManage.AddScore((int)GameDefineConst.CACHE_SCORE_OF_TRASH, (int)EffectManager.enumScoreTypeCollect.SCORE_COLLECT_TYPE_TRASH, Projectile.transform.position, 2);
                 // Calculate distance to target
-                float DestCVP = -(Screen.height/100F);
+                float destY = -(Screen.height/100F);
                 // Fall time grows with the distance to drop: falling 20 units gives 2 seconds, and
                 // the spin runs six times longer at 12 seconds.
-                float Duration = (DestSCR - DestCVP) / 10;
+                float Duration = (startY - destY) / 10;
                 float angle = UnityEngine.Random.Range(0, 2) == 0 ? -1350 : 1350;
                 SoundManager.soundManager.PlaySound(GameDefineConst.SFX_KILL_MONSTER, 0.7F);
                 LeanTween.rotateZ(Projectile.gameObject, angle, Duration * 6F).setEaseOutQuint();
-                LeanTween.moveLocalY(Projectile.gameObject, DestCVP, Duration).setEaseInOutQuad().setOnComplete(x =>
+                LeanTween.moveLocalY(Projectile.gameObject, destY, Duration).setEaseInOutQuad().setOnComplete(x =>
                 {
                     // Destroys the object that holds this script, not only the projectile
                     // transform.
