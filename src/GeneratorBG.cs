@@ -453,7 +453,7 @@ public class GeneratorBG : MonoBehaviour {
     }
 
     /// <summary>
-    /// Nothing in the shown code calls this.
+    /// Nothing calls this.
     /// </summary>
     private void AddNewEffectCloud()
     {

@@ -98,8 +98,6 @@ public class GamePlayTests
         Assert.False(PlayerController.player.SetPauseGame(true));
     }
 
-    // ---- jobs ----
-
     [Fact]
     public void CheatLevelFillsEveryGameplaySlotClampedToTheLastSegment()
     {
@@ -249,8 +247,6 @@ public class GamePlayTests
         float normal = X("Hero") - x;
         Assert.InRange(slow, normal * 0.05f, normal * 0.2f);
     }
-
-    // ---- rules ----
 
     [Fact]
     public void NormalOnMekongTakesItsCountsFromTheSheetAndHardSegmentsLeaveTheirGap()

@@ -41,8 +41,6 @@ public class LeaderboardTests
     static string Row(string row) =>
         string.Join(" ", new[] { "Rank", "Name", "Score" }.Select(f => Play.Get<Text>(row + "/" + f).text));
 
-    // ---- jobs ----
-
     [Fact]
     public void RankOpensWithSpinnerRowsAndMyRowSwitchesModeAndCloses()
     {
@@ -123,8 +121,6 @@ public class LeaderboardTests
         Assert.Equal(0f, Play.Alpha("Waiting"));
         Assert.False(Play.Get<Image>("Waiting").raycastTarget);
     }
-
-    // ---- branches ----
 
     [Fact]
     public void PlayerBelowTheHundredRowsLoadedIsAddedAfterThemWithHisRank()

@@ -9,8 +9,6 @@ public class MenuTests
 {
     static float ImageAlpha(string path) => Play.Get<Image>(path).color.a;
 
-    // ---- jobs ----
-
     [Fact]
     public void FirstLaunchShowsSloganOverlayCreatesSaveSignsInPlaysMusicThenFades()
     {
@@ -169,8 +167,6 @@ public class MenuTests
         Play.Do("click CheatButton");
         Assert.Null(Host.Find("CheatPanel"));
     }
-
-    // ---- rules ----
 
     [Fact]
     public void CarouselSnapsToTheNearestMapAndScalesWithDistance()

@@ -68,8 +68,6 @@ public class ResultTests
         Until(() => Anim(monster) == "die", 30);
     }
 
-    // ---- jobs ----
-
     [Fact]
     public void TrashFliesIntoTheNearestBinAheadWithARisingComboAndSwingTrashSpinsAway()
     {
@@ -259,8 +257,6 @@ public class ResultTests
         Assert.True(Play.Printed("[analytics] SHARE share_click="));
         Assert.True(Play.Get<Image>("ShareButton").enabled && Play.Get<Image>("panelShare").enabled && Play.Get<Image>("ImgShare").enabled);
     }
-
-    // ---- rules ----
 
     [Fact]
     public void ScoresByKindAreTheModesDesignValuesTimesAHundred()
